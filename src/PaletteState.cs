@@ -1,0 +1,12 @@
+public enum PaletteState
+{
+	Idle,
+	MovingToIdle,
+	HidePaletteFolded,
+	ShowPaletteUnfolded,
+	ShowColors,
+	ChoosingColor,
+	HideColors,
+	HidePaletteUnfolded,
+	ShowPaletteFolded
+}

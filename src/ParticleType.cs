@@ -1,0 +1,12 @@
+public enum ParticleType
+{
+	Ice,
+	Bounce,
+	Paint,
+	Sticked,
+	Fire,
+	Spark,
+	StickedFloor,
+	JumpStart,
+	Cursor
+}

@@ -1,0 +1,12 @@
+public enum RambleType
+{
+	Long,
+	Piston,
+	Connect,
+	Crash,
+	Fire,
+	Rocks,
+	Lighting,
+	Custodiss,
+	Rocks2
+}

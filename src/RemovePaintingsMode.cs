@@ -1,0 +1,8 @@
+public enum RemovePaintingsMode
+{
+	PhysicsNotRepaint,
+	Physics,
+	Graphics,
+	GraphicsAndPhysics,
+	GraphicsAndPhysicsNotRepaint
+}

@@ -1,0 +1,7 @@
+public enum THudDirections
+{
+	Up,
+	Down,
+	Left,
+	Right
+}

@@ -1,0 +1,12 @@
+public enum TerrainColor
+{
+	White,
+	Black,
+	Blue,
+	Red,
+	Yellow,
+	Green,
+	Brown,
+	NonTraspasableNonPaintable,
+	Object
+}

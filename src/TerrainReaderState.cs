@@ -1,0 +1,12 @@
+public enum TerrainReaderState
+{
+	ReadingTexture,
+	CalculatingBorders,
+	CalculatingTerrainEnds,
+	GeneratePhysics,
+	CalculatingAngles,
+	Repainting,
+	OK,
+	Empty,
+	CopyOriginalTerrain
+}

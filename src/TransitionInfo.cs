@@ -1,0 +1,6 @@
+public enum TransitionInfo
+{
+	FirstHalf,
+	SecondHalf,
+	Complete
+}

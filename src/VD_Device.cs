@@ -1,0 +1,6 @@
+public enum VD_Device {
+	IPhone,
+	IPad,
+	Android,
+	AndroidTablet
+}

@@ -1,0 +1,27 @@
+/*
+ * Shows the round's accuracy from the minigame logic as a truncated whole percentage, so 0.857
+ * shows 85%, and then refits the HUD quad to the text.
+ */
+using UnityEngine;
+
+public class VD_HudAccuracyCounter : VD_HudText
+{
+	private VD_MiniGameCustodissLogic mGameLogic;
+	
+	public override void Initialize()
+	{
+		base.Initialize();
+		
+		mGameLogic = FindObjectOfType(typeof(VD_MiniGameCustodissLogic)) as VD_MiniGameCustodissLogic;
+	}
+	
+	public override void UpdateText()
+	{
+		if (!doNotLoadText)
+		{
+			SetText(((int)(mGameLogic.GetAccuracyRound()*100)).ToString() + "%");
+			meshDimensions = CalculateMeshDimensions();
+			RecalculateHudQuad();
+		}
+	}
+}

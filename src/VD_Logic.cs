@@ -1,0 +1,163 @@
+using UnityEngine;
+using System;
+
+
+public class VD_Logic : MonoBehaviour, IComparable
+{
+	protected LogicState currentState;
+	public LogicState initialState;
+	protected LogicState newState;
+	
+	private Dying mWayToDie;
+	
+	protected VD_GameWorldManager gameWorldManager;
+	
+	protected bool canUpdate;
+	private bool couldUpdateLastFrame = true;
+	
+	private bool isInitialized;
+	
+	public bool updateOnlyIfInsidePhysicsRadium;
+	
+	public float radiumOffset;
+	
+	public int CompareTo(object obj)
+	{
+		if(obj is VD_Logic)
+		{
+			VD_Logic temp = (VD_Logic)obj;
+			return this.name.CompareTo(temp.name);
+		}
+		throw new ArgumentException("Object is not of type Person");
+	}
+	
+	public bool IsInitialized()
+	{
+		return isInitialized;
+	}
+	
+	public LogicState GetCurrentState()
+	{
+		return currentState;
+	}
+	
+	public virtual GameObject GetFxGameObject()
+	{
+		return gameObject;
+	}
+	
+	public virtual Vector3 GetPositionToCheckPhysicsRadium()
+	{
+		return this.transform.position;
+	}
+	
+	public virtual void Initialize()
+	{
+		gameWorldManager = VD_GameWorldManager.Instance;
+		isInitialized = true;
+		mWayToDie = Dying.Normal;
+	}
+	
+	private void SetInitialState()
+	{
+		ChangeState(initialState);
+		newState = initialState;
+	}
+	
+	public virtual void SaveState()
+	{
+	
+	}
+	
+	public virtual void Reset()
+	{
+		couldUpdateLastFrame = true;
+		SetInitialState();
+		Unpause();
+		canUpdate = true;
+	}
+	
+	public virtual float GetGraphicsDisplacement()
+	{
+		return 0;
+	}
+	
+	public virtual void Update()
+	{
+		
+	}
+	
+	protected virtual bool CanUpdate()
+	{
+		return canUpdate;
+	}
+	
+	protected virtual void StartUpdating()
+	{
+	}
+	
+	protected virtual void StopUpdating()
+	{
+	}
+	
+	public virtual void Pause()
+	{
+		canUpdate = false;
+	}
+	
+	public virtual void Unpause()
+	{
+		canUpdate = true;
+	}
+	
+	public virtual void UpdateLogic()
+	{
+		if(CanUpdate())
+		{
+			if(newState != currentState)
+			{
+				ChangeState(newState);
+			}
+			newState = UpdateState();
+			if(!couldUpdateLastFrame)
+			{
+				StartUpdating();
+				couldUpdateLastFrame = true;
+			}
+		}
+		else if(couldUpdateLastFrame)
+		{
+			StopUpdating();
+			couldUpdateLastFrame = false;
+		}
+	}
+	
+	protected virtual LogicState UpdateState()
+	{
+		return LogicState.Idle;
+	}
+	
+	protected virtual void ChangeState(LogicState newState)
+	{
+		this.newState = newState;
+		currentState = newState;
+	}
+	
+	public virtual void LateUpdate()
+	{
+		
+	}
+	
+	public virtual void KillIt(Dying wayToDie)
+	{
+		mWayToDie = wayToDie;
+	}
+	
+	public Dying GetWayToDie()
+	{
+		return mWayToDie;
+	}
+	
+	public virtual void AddRemovingQuad(Vector2 position, TerrainColor removingQuadColor)
+	{}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class VD_LogicBreakBoxTrigger : VD_LogicTrigger
+{
+    public VD_LogicBox[] boxesToBreak;
+    protected override void PhysicsTriggerEnter(VD_Physics col)
+    {
+        base.PhysicsTriggerEnter(col);
+        if (col.transform.parent != null)
+        {
+            VD_LogicBox box = col.transform.parent.GetComponent<VD_LogicBox>() as VD_LogicBox;
+            if (box != null)
+            {
+                if (boxesToBreak.Length == 0 || IsBoxToBreak(box))
+                {
+                    box.SendMessageUpwards("KillIt", Dying.Normal, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
+    }
+
+    private bool IsBoxToBreak(VD_LogicBox box)
+    {
+        int i = 0;
+        bool isBox = false;
+        
+        for (; 
+               i < boxesToBreak.Length 
+            && !isBox; 
+               isBox = (boxesToBreak[i].GetInstanceID ()== box.GetInstanceID ()), i++);
+
+        return isBox;
+    }
+}

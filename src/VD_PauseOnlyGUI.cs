@@ -1,0 +1,65 @@
+using UnityEngine;
+
+public class VD_PauseOnlyGUI : VD_Logic {
+	public Texture2D PauseTexture;
+	public Texture2D QuitTexture;
+	public Texture2D ResumeTexture;
+	public Texture2D ResetTexture;
+	public bool hasBeenActivated;
+	
+	private VD_HudLoading hudLoading = null;
+
+	void OnMouseUp () {
+		Time.timeScale = 0;
+		
+	}
+	
+	void OnGUI () {
+		
+		Rect pauseRect = new Rect( 0, 0, VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersWidth(),  VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersHeight());
+		GUI.DrawTexture(pauseRect, PauseTexture);
+		
+		// Make a rectangle for the button:
+		Rect quitButtonRect = new Rect( VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersWidth() * 0.3f, VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersHeight() * 0.15f,  VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersWidth() * 0.4f,  VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersHeight() * 0.2f);
+		if (GUI.Button (quitButtonRect, QuitTexture)) {
+			print ("you clicked the quit button");
+			Time.timeScale = 1;
+			PlayerPrefs.DeleteAll();
+			Application.Quit();
+		}
+		
+		Rect resumeButtonRect = new Rect( VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersWidth() * 0.3f, VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersHeight() * 0.45f,  VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersWidth() * 0.4f,  VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersHeight() * 0.2f);
+		if (GUI.Button (resumeButtonRect, ResumeTexture)) {
+			print ("you clicked the resume button");
+			Time.timeScale = 1;
+			enabled = false;
+		}
+		
+		Rect resetButtonRect = new Rect( VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersWidth() * 0.3f, VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersHeight() * 0.75f,  VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersWidth() * 0.4f,  VD_ConfigurationManager.GetInstance().GetScreenWithoutBordersHeight() * 0.2f);
+		if (GUI.Button (resetButtonRect, ResetTexture)) {
+			hasBeenActivated = true;
+			hudLoading.SetColor(LoadingColor.Black);
+			hudLoading.Show();
+			gameWorldManager.FadeOutSong();
+		}
+	}
+
+	public override void Initialize() {
+
+		hudLoading = VD_HudLoading.Instance;
+		
+		base.Initialize();	// Do not delete this. For VD_Logic Class.
+	}
+	
+	public override void Update() {
+		if (!IsInitialized()) return;
+		
+		// Call VD_Logic
+		base.Update();
+		
+		if ( hasBeenActivated && hudLoading.IsOpaque() ) {
+			hasBeenActivated = false;
+			gameWorldManager.LoadLevel("Menu", true);
+		}
+	}
+}
