@@ -221,15 +221,6 @@ public enum ExtrasUnviewedMinigameEvents
 }
 
 
-public enum FontColor
-{
-    White,
-    Black,
-    Green,
-    Red,
-    Blue
-}
-
 public enum GameEvent
 {
 	GetBlueColor,

@@ -4,5 +4,6 @@ public enum RemovePaintingsMode
 	Physics,
 	Graphics,
 	GraphicsAndPhysics,
-	GraphicsAndPhysicsNotRepaint
+	GraphicsAndPhysicsNotRepaint,
+	Default
 }

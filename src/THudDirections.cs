@@ -3,5 +3,6 @@ public enum THudDirections
 	Up,
 	Down,
 	Left,
-	Right
+	Right,
+	Undefined
 }

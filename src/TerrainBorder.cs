@@ -7,5 +7,6 @@ public enum TerrainBorder
 	NoPhysicsEffectNoBorder,
 	NoPhysicsEffectBorder,
 	NoPhysicsEffectTerrainEnd,
-	NoPhysicsEffectTerrainEndBorder
+	NoPhysicsEffectTerrainEndBorder,
+	Terrain
 }

@@ -791,7 +791,7 @@ public class VD_AudioManager : VD_Manager
 
         if (!ignorePosition)
         {
-            if (cam.GetCameraMode() == CameraMode.CameraBoard)
+            if (cam.GetCameraMode() == CameraMode.CameraNormal)
             {
                 isClose = IsAtCameraScreen(gameObjectWhereFxComesFrom);
             }

@@ -137,7 +137,7 @@ public class VD_BabyBorn : VD_LogicBorn
 	}
 
 	/// <summary>
-	/// Null from UpdateIdle means there is no transition, so the blink countdown runs and triggers
+	/// Idle from UpdateIdle means there is no transition, so the blink countdown runs and triggers
 	/// IdleBlink at zero. A Sneeze result is turned into Idle, so this character never sneezes from
 	/// normal idle.
 	/// </summary>
@@ -146,7 +146,7 @@ public class VD_BabyBorn : VD_LogicBorn
 		LogicState state = UpdateIdle();
 		switch(state)
 		{
-		case LogicState.Null:
+		case LogicState.Idle:
 			currentTimeBetweenLinksLeft -= Time.deltaTime;
 			if(currentTimeBetweenLinksLeft <= 0)
 			{

@@ -8,8 +8,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 public class VD_HudAchievementUnlocked : VD_HudElementTextured
 {

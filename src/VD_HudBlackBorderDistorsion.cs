@@ -38,7 +38,7 @@ public class VD_HudBlackBorderDistorsion : VD_HudBlackBorder
     {
 		base.ApplyHudElementEffects();
 		
-        if (gameCamera.GetCameraMode() == GameCameraMode.Gameplay)
+        if (gameCamera.GetCameraMode() == CameraMode.CameraNormal)
         {
             renderer.enabled = true;
 

@@ -62,27 +62,27 @@ public class VD_HudLoadingBall : VD_HudElementTextured
     {
         Vector3 position = this.transform.position;
         position = this.hudManager.GetHudCamera().transform.position;
-        if (this.alignment == VD_HudElement.HudAlignment.TopLeft)
+        if (this.alignment == HudAlignment.TopLeft)
         {
             position.x += (this.meshDimensions.x * 0.5f - 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x) + this.positionOffsetX;
             position.y += (-this.meshDimensions.y * 0.5f + 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y) - this.positionOffsetY;
         }
-        else if (this.alignment == VD_HudElement.HudAlignment.TopRight)
+        else if (this.alignment == HudAlignment.TopRight)
         {
             position.x += (-this.meshDimensions.x * 0.5f + 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x) - this.positionOffsetX;
             position.y += (-this.meshDimensions.y * 0.5f + 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y) - this.positionOffsetY;
         }
-        else if (this.alignment == VD_HudElement.HudAlignment.BottomLeft)
+        else if (this.alignment == HudAlignment.BottomLeft)
         {
             position.x += (this.meshDimensions.x * 0.5f - 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x) + this.positionOffsetX;
             position.y += (this.meshDimensions.y * 0.5f - 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y) + this.positionOffsetY;
         }
-        else if (this.alignment == VD_HudElement.HudAlignment.BottomRight)
+        else if (this.alignment == HudAlignment.BottomRight)
         {
             position.x += (-this.meshDimensions.x * 0.5f + 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x) - this.positionOffsetX;
             position.y += (this.meshDimensions.y * 0.5f - 0.5f * VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y) + this.positionOffsetY;
         }
-        else if (this.alignment == VD_HudElement.HudAlignment.Center)
+        else if (this.alignment == HudAlignment.Center)
         {
         }
         position.z = this.hudManager.hudZposition + (float)this.zOrder;

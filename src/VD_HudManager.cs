@@ -7,7 +7,7 @@ public class VD_HudManager : VD_Manager
 	
     public float hudZposition = 10f;
     public float DefaultHideElapsedTime = 0.15f;
-    public VD_HudElement.HudMode defaultHudMode = VD_HudElement.HudMode.Accelerometer;
+    public HudMode defaultHudMode = HudMode.Accelerometer;
     public float iPadHudFactor = 0.3f;
     private List<VD_HudElement> hudElements;
     private Dictionary<string, VD_HudElement> hudElementsDictionary;
@@ -20,12 +20,12 @@ public class VD_HudManager : VD_Manager
     public Vector2 basicHudSize;
     private int numClickElementsThisFrame;
     private List<int> tochesReleasedThisFrame;
-    private VD_HudElement.HudMode selectedHudMode;
+    private HudMode selectedHudMode;
     private bool hasToSortHudElements;
     private bool blockHud;
     private VD_HudElement mCurrentHudElement;
     private bool DeactivateNavigation;
-    private VD_HudMoveToAutomator.THudDirections mLastDirection;
+    private THudDirections mLastDirection;
     private bool mKeyboardMovement;
     private string mLastFocus;
 
@@ -68,12 +68,12 @@ public class VD_HudManager : VD_Manager
         return this.hudCamera.GetDevice();
     }
 
-    public VD_HudElement.HudMode GetHudMode()
+    public HudMode GetHudMode()
     {
         return this.selectedHudMode;
     }
 
-    public void SetHudMode(VD_HudElement.HudMode mode)
+    public void SetHudMode(HudMode mode)
     {
         this.selectedHudMode = mode;
         if (this.HasHudElement("HudJump"))
@@ -426,29 +426,29 @@ public class VD_HudManager : VD_Manager
         this.mKeyboardMovement = false;
     }
 
-    public void MoveFocus(VD_HudMoveToAutomator.THudDirections aDirection)
+    public void MoveFocus(THudDirections aDirection)
     {
     }
 
-    public VD_HudMoveToAutomator.THudDirections GetLastDirectionMove()
+    public THudDirections GetLastDirectionMove()
     {
         return this.mLastDirection;
     }
 
-    public VD_HudMoveToAutomator.THudDirections GetInverseMovement()
+    public THudDirections GetInverseMovement()
     {
         switch (this.mLastDirection)
         {
-            case VD_HudMoveToAutomator.THudDirections.Up:
-                return VD_HudMoveToAutomator.THudDirections.Down;
-            case VD_HudMoveToAutomator.THudDirections.Down:
-                return VD_HudMoveToAutomator.THudDirections.Up;
-            case VD_HudMoveToAutomator.THudDirections.Left:
-                return VD_HudMoveToAutomator.THudDirections.Right;
-            case VD_HudMoveToAutomator.THudDirections.Right:
-                return VD_HudMoveToAutomator.THudDirections.Left;
+            case THudDirections.Up:
+                return THudDirections.Down;
+            case THudDirections.Down:
+                return THudDirections.Up;
+            case THudDirections.Left:
+                return THudDirections.Right;
+            case THudDirections.Right:
+                return THudDirections.Left;
         }
-        return VD_HudMoveToAutomator.THudDirections.Left;
+        return THudDirections.Left;
     }
 
     public bool IsHudElementUpNull()

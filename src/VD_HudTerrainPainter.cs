@@ -146,7 +146,7 @@ public class VD_HudTerrainPainter : VD_HudElement
 
 	void HideHud()
 	{		
-		if (hudSlider.IsHidingCompletely() == false && hudManager.GetHudMode() == HudMode.Touch)
+		if (hudSlider.IsHidingCompletely() == false && hudManager.GetHudMode() == HudMode.TwoFingers)
 		{
 			hudSlider.Hide();
 		}
@@ -164,7 +164,7 @@ public class VD_HudTerrainPainter : VD_HudElement
 
 	void ShowHud()
 	{
-		if (hudSlider.IsHidingCompletely() == false && hudManager.GetHudMode() == HudMode.Touch)
+		if (hudSlider.IsHidingCompletely() == false && hudManager.GetHudMode() == HudMode.TwoFingers)
 		{
 			hudSlider.Show();
 		}

@@ -961,7 +961,7 @@ public class VD_InputManager : VD_Manager
     {
         if (hudPalette.isAddedToHudManager)
         {
-            if (hudPalette.GetPaletteState() == PaletteState.Folded)
+            if (hudPalette.GetPaletteState() == PaletteState.Idle)
             {
                 audioManager.PlayFx("Open_colors", hudPalette.gameObject);
                 hudPalette.Hide();
@@ -1027,7 +1027,7 @@ public class VD_InputManager : VD_Manager
                             {
                                 bornMoveSensibility = bornMoveSensibilityIPhone;
                             }
-                            if (gameWorldManager.GetOrientation() == ScreenOrientation.Unknown)
+                            if (gameWorldManager.GetOrientation() == Orientation.Left)
                             {
                                 if (Input.acceleration.x < -bornMoveSensibility)
                                 {
@@ -1137,7 +1137,7 @@ public class VD_InputManager : VD_Manager
 	
 	private bool IsInsideControlLimits()
     {
-        if (gameWorldManager.GetOrientation() == ScreenOrientation.Unknown)
+        if (gameWorldManager.GetOrientation() == Orientation.Left)
         {
             return Input.acceleration.y < 0.0f;
         }

@@ -196,7 +196,7 @@ public class VD_LogicCheckPoint : VD_LogicBornTrigger {
 		
 		screenManager = VD_ScreenManager.Instance;
 		// Screen rectangle, with its added sides, that holds the respawn point. It is computed
-		// once; in CameraScreen mode it clips removal squares and decides
+		// once; in CameraNormal mode it clips removal squares and decides
 		// CanPaintQuadWhenRemovingAllPaintings.
 		screenQuad = screenManager.CalculateScreenByPosition(respawnNode.transform.position, true).quadWithAddedSides;
 		removingAllPaintingsQuadPhysics = new VD_Quad();
@@ -541,7 +541,7 @@ public class VD_LogicCheckPoint : VD_LogicBornTrigger {
 	/// </summary>
 	private bool RemovePaintsOutsideRemoveRadium() {
 		removeQuad.SetQuadParameters(new Vector3(GetRespawnPosition().x, GetRespawnPosition().y, 0.0f), removingEffectDistance * 2.0f, removingEffectDistance * 2.0f);
-		if(gameWorldManager.GetCameraMode() == CameraMode.CameraScreen) {
+		if(gameWorldManager.GetCameraMode() == CameraMode.CameraNormal) {
 			// In screen camera mode each bound is clipped to the screen quad. The quad is then
 			// rebuilt from the clipped bounds: for example, left -300 and right 500 give centre x
 			// 100 and width 800.
@@ -581,7 +581,7 @@ public class VD_LogicCheckPoint : VD_LogicBornTrigger {
 			quadSize *= 2.0f;
 		}
 		removeQuad.SetQuadParameters(new Vector3(GetRespawnPosition().x, GetRespawnPosition().y, 0.0f), quadSize, quadSize);
-		if(gameWorldManager.GetCameraMode() == CameraMode.CameraScreen) {
+		if(gameWorldManager.GetCameraMode() == CameraMode.CameraNormal) {
 			if(removeQuad.topBound > screenQuad.topBound) {
 				removeQuad.topBound = screenQuad.topBound;
 			}
@@ -699,7 +699,7 @@ public class VD_LogicCheckPoint : VD_LogicBornTrigger {
 	/// corner exactly on the radius fails.
 	/// </summary>
 	public bool CanPaintQuadWhenRemovingAllPaintings(VD_Quad paintQuad) {
-		if(gameWorldManager.GetCameraMode() == CameraMode.CameraScreen) {
+		if(gameWorldManager.GetCameraMode() == CameraMode.CameraNormal) {
 			return screenQuad.Overlaps(paintQuad);
 		} else {
 			return (Vector3.Distance(paintQuad.topLeft, respawnNode.transform.position) < removingEffectDistance

@@ -351,7 +351,7 @@ public class VD_LogicMandakkar : VD_Logic {
 		if (this.gameWorldManager.GetBorn().GetCurrentState() == LogicState.Die) return false;
 		bool sawCamera = true;
 		
-		if (this.cam.GetCameraMode() == CameraMode.VirgilMode) sawCamera = this.IsAtCameraScreen();
+		if (this.cam.GetCameraMode() == CameraMode.CameraNormal) sawCamera = this.IsAtCameraScreen();
 		else if (this.cam.GetCameraMode() == CameraMode.CameraVoid) sawCamera = this.IsCloseToCamera();
 		
 		bool sawPlayer = this.seeRangeQuad.IsPointInsideQuad(this.transform.position-preyPosition);

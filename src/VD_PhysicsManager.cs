@@ -859,7 +859,7 @@ public class VD_PhysicsManager : VD_Manager
 	public void FastAccessChangeColor(TerrainColor terrainColor)
 	{
 		//painting rule
-		if(spritePaintedColor != TerrainColor.NonTraspasableNonPaintable && spritePaintedColor != TerrainColor.NonTraspasablePaintable)
+		if(spritePaintedColor != TerrainColor.NonTraspasableNonPaintable && spritePaintedColor != TerrainColor.Black)
 			lastSpriteColor = terrainColor;	
 	}
 	

@@ -434,7 +434,7 @@ public class VD_Piston : VD_Logic
 		{
 			if(!horizontal)
 			{
-				if(o.direction == Direction.Down) //Its comming from under as its going up
+				if(o.direction == Direction.Floor) //Its comming from under as its going up
 				{
 					if(o.otherObject.collisionInfo.Floor.HasCollided() || o.otherObject.IsStickedNotFloor())
 					{

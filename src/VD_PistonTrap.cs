@@ -144,7 +144,7 @@ public class VD_PistonTrap : VD_LogicActivableByTriggers {
 		if (!killingPiston && !returning) {
 			
 			if (horizontal == false) {
-				if (o.direction == Direction.Down && (o.otherObject.collisionInfo.Floor.HasCollided() || o.otherObject.IsStickedNotFloor())) {
+				if (o.direction == Direction.Floor && (o.otherObject.collisionInfo.Floor.HasCollided() || o.otherObject.IsStickedNotFloor())) {
 					VD_Logic x=o.otherObject.GetComponent(typeof(VD_Logic)) as VD_Logic;
 					x.SendMessageUpwards("KillIt",Dying.Smashed,SendMessageOptions.DontRequireReceiver);
 				}
