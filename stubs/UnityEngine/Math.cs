@@ -14,6 +14,8 @@ namespace UnityEngine
 
 		public static Vector2 zero { get { return new Vector2(0, 0); } }
 
+		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+
 		public static float Distance(Vector2 a, Vector2 b)
 		{
 			float dx = a.x - b.x, dy = a.y - b.y;
@@ -50,6 +52,16 @@ namespace UnityEngine
 		public static Vector3 down { get { return new Vector3(0, -1, 0); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+
+		public Vector3 normalized
+		{
+			get
+			{
+				Vector3 v = this;
+				v.Normalize();
+				return v;
+			}
+		}
 
 		public void Normalize()
 		{
@@ -201,7 +213,7 @@ namespace UnityEngine
 			return (float)d;
 		}
 
-		public override bool Equals(object other) { return other is Quaternion && this == (Quaternion)other; }
+		public override bool Equals(object other) { return other is Quaternion && ((Quaternion)other).x == x && ((Quaternion)other).y == y && ((Quaternion)other).z == z && ((Quaternion)other).w == w; }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
@@ -222,6 +234,10 @@ namespace UnityEngine
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static float Clamp01(float v) { return v < 0 ? 0 : (v > 1 ? 1 : v); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		// Rounds half to even, as the engine does.
@@ -252,10 +268,15 @@ namespace UnityEngine
 		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
 		public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
 		public static Color operator *(float f, Color a) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
-		public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
+		// As the engine: equal when closer than 1e-5 (as 4-vectors).
+		public static bool operator ==(Color a, Color b)
+		{
+			float dr = a.r - b.r, dg = a.g - b.g, db = a.b - b.b, da = a.a - b.a;
+			return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
+		}
 		public static bool operator !=(Color a, Color b) { return !(a == b); }
 
-		public override bool Equals(object other) { return other is Color && this == (Color)other; }
+		public override bool Equals(object other) { return other is Color && ((Color)other).r == r && ((Color)other).g == g && ((Color)other).b == b && ((Color)other).a == a; }
 		public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
 		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
