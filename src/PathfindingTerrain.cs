@@ -173,7 +173,7 @@ public class PathfindingTerrain {
 			}
 			else {
 				targetCell1.x=targetCell1.x-physicsManager.pathfindingReduction;
-				CalculateProperTerrainPositions(targetCell1);
+				targetCell1 = CalculateProperTerrainPositions(targetCell1);
 				targetCell.Add(targetCell1);	
 			}
 			r=r+1;
@@ -191,7 +191,7 @@ public class PathfindingTerrain {
 			}
 			else {
 				targetCell1.y=targetCell1.y+physicsManager.pathfindingReduction;
-				CalculateProperTerrainPositions(targetCell1);
+				targetCell1 = CalculateProperTerrainPositions(targetCell1);
 				targetCell.Add(targetCell1);	
 			}
 			r2=r2+1;
@@ -204,7 +204,7 @@ public class PathfindingTerrain {
 			}
 			width1=width1+physicsManager.pathfindingReduction;
 			targetCell1.x=targetCell1.x+physicsManager.pathfindingReduction;
-			CalculateProperTerrainPositions(targetCell1);
+			targetCell1 = CalculateProperTerrainPositions(targetCell1);
 			targetCell.Add(targetCell1);	
 			r=r-1;
 		}
@@ -216,7 +216,7 @@ public class PathfindingTerrain {
 			}
 			height1=height1+physicsManager.pathfindingReduction;
 			targetCell1.y=targetCell1.y-physicsManager.pathfindingReduction;
-			CalculateProperTerrainPositions(targetCell1);
+			targetCell1 = CalculateProperTerrainPositions(targetCell1);
 			targetCell.Add(targetCell1);	
 			r2=r2-1;
 		}
@@ -267,7 +267,7 @@ public class PathfindingTerrain {
 			}
 			else {
 				startingCell.x=startingCell.x-physicsManager.pathfindingReduction;
-				CalculateProperTerrainPositions(startingCell);
+				startingCell = CalculateProperTerrainPositions(startingCell);
 			}
 			r=r+1;
 		}
@@ -291,7 +291,7 @@ public class PathfindingTerrain {
 			}
 			else {
 				startingCell.y=startingCell.y+physicsManager.pathfindingReduction;
-				CalculateProperTerrainPositions(startingCell);
+				startingCell = CalculateProperTerrainPositions(startingCell);
 			}
 			r2=r2+1;
 		}
@@ -309,7 +309,7 @@ public class PathfindingTerrain {
 			}
 			width1=width1+physicsManager.pathfindingReduction;
 			startingCell.x=startingCell.x+physicsManager.pathfindingReduction;
-			CalculateProperTerrainPositions(startingCell);
+			startingCell = CalculateProperTerrainPositions(startingCell);
 			r=r-1;
 		}
 		
@@ -326,7 +326,7 @@ public class PathfindingTerrain {
 			}
 			height1=height1+physicsManager.pathfindingReduction;
 			startingCell.y=startingCell.y-physicsManager.pathfindingReduction;
-			CalculateProperTerrainPositions(startingCell);
+			startingCell = CalculateProperTerrainPositions(startingCell);
 			r2=r2-1;
 		}
 		return found;

@@ -130,15 +130,14 @@ public class VD_LogicAutoPaintManager
 	/// </summary>
 	public void RepaintMarkedAutoPaints(VD_Terrain terrain, ref VD_Quad totalRemovedPaintQuad)
 	{
-		VD_Quad onlyRepaintQuad = GetOnlyRepaintQuad(totalRemovedPaintQuad);
 		
 		for(int i = 0; i < autoPaints.Count && numRepaintsThisFrame < brushManager.maxNumRepaintsAutopaintPerFrame; i++)
 		{
-			if(markedAutoPaints[i] && IsAutoPaintOnTerrain(i, terrain, onlyRepaintQuad))
+			if(markedAutoPaints[i] && IsAutoPaintOnTerrain(i, terrain, totalRemovedPaintQuad))
 			{
 				markedAutoPaints[i] = false;
 				numRepaintsThisFrame++;
-				RepaintAutoPaint(i, terrain, onlyRepaintQuad);
+				RepaintAutoPaint(i, terrain, totalRemovedPaintQuad);
 			}
 		}
 	}
@@ -149,13 +148,12 @@ public class VD_LogicAutoPaintManager
 	/// </summary>
 	public void RepaintAutoPaintsOfTerrain(VD_Terrain terrain, ref VD_Quad totalRemovedPaintQuad)
 	{
-		VD_Quad onlyRepaintQuad = GetOnlyRepaintQuad(totalRemovedPaintQuad);
 		
 		for(int i = 0; i < autoPaints.Count; i++)
 		{
-			if(IsAutoPaintOnTerrain(i, terrain, onlyRepaintQuad))
+			if(IsAutoPaintOnTerrain(i, terrain, totalRemovedPaintQuad))
 			{
-				RepaintAutoPaint(i, terrain, onlyRepaintQuad);
+				RepaintAutoPaint(i, terrain, totalRemovedPaintQuad);
 			}
 		}
 	}
@@ -251,22 +249,12 @@ public class VD_LogicAutoPaintManager
 		}
 	}
 
-	//a terrain that has removed no paint yet has no total removed quad: the whole terrain
-	VD_Quad GetOnlyRepaintQuad(VD_Quad totalRemovedPaintQuad)
-	{
-		if(totalRemovedPaintQuad == null)
-		{
-			return VD_Quad.NotInitialized;
-		}
-		return totalRemovedPaintQuad;
-	}
-
 	//auto paints of an unloaded level are destroyed
 	bool IsAutoPaintOnTerrain(int autoPaint, VD_Terrain terrain, VD_Quad onlyQuad)
 	{
 		return autoPaints[autoPaint] != null
 			&& autoPaintQuads[autoPaint].Overlaps(terrain.quad)
-			&& (onlyQuad == VD_Quad.NotInitialized || autoPaintQuads[autoPaint].Overlaps(onlyQuad));
+			&& (onlyQuad.Equals(VD_Quad.NotInitialized) || autoPaintQuads[autoPaint].Overlaps(onlyQuad));
 	}
 
 	public bool HasPermanentAutoPaints(VD_Terrain terrain)

@@ -1023,7 +1023,7 @@ public class VD_PhysicsManager : VD_Manager
 			}
 			
 			if(!foundTerrain)
-				CalculateCurrentTerrain(position, null, ref aux);
+				res = CalculateCurrentTerrain(position, null, ref aux);
 		}
 		if(!res)
 			res = null;
@@ -1262,7 +1262,7 @@ public class VD_PhysicsManager : VD_Manager
 			{
 				for(int i=0;i<t.collisionInfo.Floor.collisionsWithObjects.Count;i++)
 				{
-					if(t.collisionInfo.Floor.collisionsWithObjects[i].otherObject == physics.gameObject)
+					if(t.collisionInfo.Floor.collisionsWithObjects[i].otherObject == physics)
 					{
 						t.collisionInfo.Floor.collisionsWithObjects.RemoveAt(i);
 						i--;
@@ -1273,7 +1273,7 @@ public class VD_PhysicsManager : VD_Manager
 			{
 				for(int i=0;i<t.collisionInfo.Roof.collisionsWithObjects.Count;i++)
 				{
-					if(t.collisionInfo.Roof.collisionsWithObjects[i].otherObject == physics.gameObject)
+					if(t.collisionInfo.Roof.collisionsWithObjects[i].otherObject == physics)
 					{
 						t.collisionInfo.Roof.collisionsWithObjects.RemoveAt(i);
 						i--;
@@ -1284,7 +1284,7 @@ public class VD_PhysicsManager : VD_Manager
 			{
 				for(int i=0;i<t.collisionInfo.Left.collisionsWithObjects.Count;i++)
 				{
-					if(t.collisionInfo.Left.collisionsWithObjects[i].otherObject == physics.gameObject)
+					if(t.collisionInfo.Left.collisionsWithObjects[i].otherObject == physics)
 					{
 						t.collisionInfo.Left.collisionsWithObjects.RemoveAt(i);
 						i--;
@@ -1295,7 +1295,7 @@ public class VD_PhysicsManager : VD_Manager
 			{
 				for(int i=0;i<t.collisionInfo.Right.collisionsWithObjects.Count;i++)
 				{
-					if(t.collisionInfo.Right.collisionsWithObjects[i].otherObject == physics.gameObject)
+					if(t.collisionInfo.Right.collisionsWithObjects[i].otherObject == physics)
 					{
 						t.collisionInfo.Right.collisionsWithObjects.RemoveAt(i);
 						i--;

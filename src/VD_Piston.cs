@@ -394,7 +394,7 @@ public class VD_Piston : VD_Logic
 			{
 				int index = (int)(terrainPixel.x) - ((int)((phys.GetWidth() * 0.5f) * currentTerrain.worldToTerrainPixelFactor.x));
 				int index2 = (int)(terrainPixel.y) + ((int)((phys.GetHeight() * 0.5f) * currentTerrain.worldToTerrainPixelFactor.y));
-				currentColor = currentTerrain.terrainReader.GetTerrainColor(currentTerrain.terrainReader.CorrectX(index),currentTerrain.terrainReader.CorrectX(index2));
+				currentColor = currentTerrain.terrainReader.GetTerrainColor(currentTerrain.terrainReader.CorrectX(index),currentTerrain.terrainReader.CorrectY(index2));
 			}
 			else
 			{

@@ -115,7 +115,7 @@ public class VD_PistonTrap : VD_LogicActivableByTriggers {
 				int Y = (int)newTerrainPixel.y +  
 					(int)(phys.GetHeight() * 0.5f * terrain.worldToTerrainPixelFactor.y);
 				int correctedX = terrain.terrainReader.CorrectX(leftX);
-				int correctedY = terrain.terrainReader.CorrectX(Y);
+				int correctedY = terrain.terrainReader.CorrectY(Y);
 				return terrain.terrainReader.GetTerrainColor(correctedX,correctedY);
 			}
 			else {

@@ -10,10 +10,10 @@ using UnityEngine;
 /// The bounds are public fields that a caller may clip; SetQuadParameters rebuilds everything from a
 /// center and a size.
 /// </summary>
-public class VD_Quad
+public struct VD_Quad
 {
 #region Properties
-	// Quad with no size, used as "no quad" by the repainting calls (compare by reference).
+	// Quad with no size, used as "no quad" by the repainting calls.
 	public static readonly VD_Quad NotInitialized = new VD_Quad();
 
 	public Vector3 center;
@@ -27,11 +27,6 @@ public class VD_Quad
 #endregion
 
 #region Initializers
-	public VD_Quad()
-	{
-		SetQuadParameters(Vector3.zero, 0.0f, 0.0f);
-	}
-
 	public VD_Quad(Vector3 center, float width, float height)
 	{
 		SetQuadParameters(center, width, height);
