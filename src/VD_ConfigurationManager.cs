@@ -125,6 +125,12 @@ public class VD_ConfigurationManager
 		// Update desired aspect ratio.
 		mAspectRatio = (float)Screen.height / (float)Screen.width;
 
+		// The singleton is made with the camera, before the other managers exist.
+		hudManager = VD_HudManager.Instance;
+		screenManager = VD_ScreenManager.Instance;
+		gameCamera = VD_GameCamera.Instance;
+		inputManager = VD_InputManager.Instance;
+
 		// Update all cameras to use new aspect ratio (width/height) and call
 		// to update listeners.
 		gameCamera.UpdateResolution();

@@ -493,6 +493,10 @@ public class VD_GameCamera : VD_Manager
         {
             inputManager = VD_InputManager.Instance;
         }
+        if (mBrushManager == null)
+        {
+            mBrushManager = VD_BrushManager.Instance;
+        }
         switch (cameraMode)
         {
             case CameraMode.CameraNormal:
