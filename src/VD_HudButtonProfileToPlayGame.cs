@@ -24,7 +24,7 @@ public class VD_HudButtonProfileToPlayGame : VD_HudButton {
 				if(selectLevel == 0) {
 					menuManager.DoFadeOutAndLoadFirstLevel();
 				}
-				else menuManager.SetGameState(menuManager.GetDefaultSelectLevelState());
+				else gwm.LoadLevel("SelectLevel", false, menuManager.GetDefaultSelectLevelState());
 			}
 		}
 	}

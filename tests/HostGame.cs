@@ -10,9 +10,10 @@ using System.IO;
 /// </summary>
 public static class HostGame
 {
-	public static string Start()
+	/// <summary>A start with a new folder; or, given the folder of an earlier start, a second start that reads it.</summary>
+	public static string Start(string folder = null)
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "vd_tests", Guid.NewGuid().ToString("N"));
+		if (folder == null) folder = Path.Combine(Path.GetTempPath(), "vd_tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
 		Program.output = TextWriter.Null;
