@@ -63,7 +63,8 @@ public static class Program
 
 	/// <summary>
 	/// A fresh start of the game, as a new process: the engine is emptied, and so is the game's one static
-	/// cache of managers (VD_ConfigurationManager's instance) and the open plug-in dialog;
+	/// cache of managers (VD_ConfigurationManager's instance), the open plug-in dialog and the plug-ins' listeners
+	/// and queued answers;
 	/// the table is built (prefabs and resources now, scenes when they load) and the loader scene is asked for.
 	/// The persistent data go to $UNITY_PERSISTENT_DATA_PATH (read by the engine stand-in).
 	/// </summary>
@@ -74,6 +75,14 @@ public static class Program
 		EtceteraAndroid.alertTitle = null;
 		EtceteraAndroid.alertMessage = null;
 		EtceteraAndroid.alertButtons = null;
+		foreach (Type plugin in new Type[] { typeof(GoogleIABManager), typeof(AdMobAndroidManager), typeof(EtceteraAndroidManager) })
+		{
+			foreach (FieldInfo field in plugin.GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+			{
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+				else if (field.FieldType == typeof(List<Action>)) field.SetValue(null, new List<Action>());
+			}
+		}
 		lastScreen = string.Empty;
 		printedUrls = 0;
 		shownNames = new Dictionary<string, string>();
@@ -109,6 +118,8 @@ public static class Program
 		}
 		hudSize = new Vector2(hudWidth, hudWidth * BasicResolution().y / BasicResolution().x);
 		foreach (string where in built.Keys) Fill(containers[where], built[where]);
+		// A demo build (VD_DEMO_BUILD=1) differs from the full one in its game world manager prefab: isDemo is set.
+		if (Environment.GetEnvironmentVariable("VD_DEMO_BUILD") == "1") assets["prefab:GameWorldManager"].GetComponent<VD_GameWorldManager>().isDemo = true;
 		foreach (string where in order)
 		{
 			if (!where.StartsWith("scene:")) continue;
@@ -146,10 +157,10 @@ public static class Program
 			}
 			row.types = types.ToArray();
 
-			// A HUD element whose parent is not one gets the next cell of the grid.
+			// A HUD element whose parent is not one gets the next cell of the grid, unless its row places it.
 			int slash = row.path.LastIndexOf('/');
 			Row parent = slash < 0 ? null : byPath[row.where + ":" + row.path.Substring(0, slash)];
-			if (IsHudElement(row) && (parent == null || !IsHudElement(parent))) row.hudCell = hudCells++;
+			if (IsHudElement(row) && (parent == null || !IsHudElement(parent)) && !row.fields.Contains("positionOffsetX=")) row.hudCell = hudCells++;
 
 			byPath[row.where + ":" + row.path] = row;
 			rows.Add(row);
@@ -198,11 +209,12 @@ public static class Program
 		blankClips = new Dictionary<string, AudioClip>();
 	}
 
-	// Each object has its own quad and material (the code changes them on some).
-	static Mesh BlankQuad()
+	// Each object has its own quad and material (the code changes them on some). A mesh field of an object that
+	// draws nothing gets a quad named after the field, so that the screen shows which one an element was given.
+	static Mesh BlankQuad(string name = "BlankQuad")
 	{
 		Mesh quad = new Mesh();
-		quad.name = "BlankQuad";
+		quad.name = name;
 		quad.vertices = new Vector3[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
 		quad.uv = new Vector2[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
 		quad.triangles = new int[] { 0, 2, 1, 2, 3, 1 };
@@ -285,7 +297,8 @@ public static class Program
 	}
 
 	// What the engine's serializer leaves in a field nobody set: empty text and arrays, new serializable
-	// objects; and the blank art for meshes, materials, textures, fonts and clips.
+	// objects; and the blank art for meshes, materials, textures, fonts and clips (go: null for an object
+	// that is no component).
 	static void FillSerialized(object target, GameObject go, int depth)
 	{
 		for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
@@ -298,8 +311,8 @@ public static class Program
 				if (fieldType == typeof(string)) value = string.Empty;
 				else if (fieldType.IsArray) value = Array.CreateInstance(fieldType.GetElementType(), 0);
 				else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(fieldType);
-				else if (fieldType == typeof(Mesh)) value = go.GetComponent<MeshFilter>() != null ? go.GetComponent<MeshFilter>().sharedMesh : BlankQuad();
-				else if (fieldType == typeof(Material)) value = go.renderer != null ? go.renderer.sharedMaterial : BlankMaterial();
+				else if (fieldType == typeof(Mesh)) value = go != null && go.GetComponent<MeshFilter>() != null ? go.GetComponent<MeshFilter>().sharedMesh : BlankQuad(field.Name);
+				else if (fieldType == typeof(Material)) value = go != null && go.renderer != null ? go.renderer.sharedMaterial : BlankMaterial();
 				else if (fieldType.IsAssignableFrom(typeof(Texture2D))) value = fieldType == typeof(UnityEngine.Object) ? null : blankTexture;
 				else if (fieldType == typeof(Font)) value = blankFont;
 				else if (fieldType == typeof(AudioClip)) value = BlankClip("Music/" + field.Name);
@@ -346,6 +359,24 @@ public static class Program
 			for (int i = 0; i < items.Length; i++) array.SetValue(Parse(items[i], type.GetElementType(), objects), i);
 			return array;
 		}
+		if (text == "blank" && type.IsAssignableFrom(typeof(Texture2D))) return blankTexture;
+		// An opaque white texture of its own (a brush shape that covers its whole box).
+		if (text == "white" && type.IsAssignableFrom(typeof(Texture2D)))
+		{
+			Texture2D white = new Texture2D(32, 32);
+			white.name = "White";
+			Color[] colors = new Color[32 * 32];
+			for (int i = 0; i < colors.Length; i++) colors[i] = Color.white;
+			white.SetPixels(colors);
+			return white;
+		}
+		// An object of a serializable class set in the inspector (e.g. an array item): its fields as the serializer leaves them.
+		if (text == "{}")
+		{
+			object item = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+			FillSerialized(item, null, 1);
+			return item;
+		}
 		if (text.StartsWith("@"))
 		{
 			string reference = text.Substring(1);
@@ -371,7 +402,7 @@ public static class Program
 #endregion
 
 #region Frames
-	/// <summary>One frame; prints the screen if it changed and the URLs opened.</summary>
+	/// <summary>One frame; prints the screen if it changed, the URLs opened and the review prompts asked.</summary>
 	public static void Step()
 	{
 		Engine.Step();
@@ -384,6 +415,12 @@ public static class Program
 		while (printedUrls < Engine.OpenedUrls.Count)
 		{
 			output.WriteLine("url opened: " + Engine.OpenedUrls[printedUrls++]);
+		}
+		// The plug-in's review prompt is asked, then left to the store app: printed once a request.
+		if (EtceteraAndroid.reviewTitle != null)
+		{
+			output.WriteLine("review asked: \"" + EtceteraAndroid.reviewTitle + "\" \"" + EtceteraAndroid.reviewMessage + "\"");
+			EtceteraAndroid.reviewTitle = null;
 		}
 	}
 
@@ -436,7 +473,7 @@ public static class Program
 		foreach (VD_HudElement element in ShownElements())
 		{
 			string shownText = ElementText(element);
-			text.AppendLine("  " + ShownName(element.name) + (shownText.Length > 0 ? "  \"" + shownText.Replace("\n", "/") + "\"" : string.Empty));
+			text.AppendLine("  " + ShownName(element.name) + ElementMarks(element) + (shownText.Length > 0 ? "  \"" + shownText.Replace("\n", "/") + "\"" : string.Empty));
 		}
 		VD_ProfileManager profileManager = VD_ProfileManager.Instance;
 		if (profileManager != null && profileManager.CanStartUpdating())
@@ -501,6 +538,18 @@ public static class Program
 	{
 		Transform text = element.transform.FindChild("AssociatedText");
 		return text != null ? text.GetComponent<TextMesh>() : null;
+	}
+
+	// What else tells it apart: the mesh it was given from a field (blank quads named after the field), and
+	// its "new content" marker.
+	static string ElementMarks(VD_HudElement element)
+	{
+		string marks = string.Empty;
+		MeshFilter filter = element.GetComponent<MeshFilter>();
+		if (filter != null && filter.sharedMesh != null && !string.IsNullOrEmpty(filter.sharedMesh.name) && filter.sharedMesh.name != "BlankQuad") marks += " [" + filter.sharedMesh.name + "]";
+		Transform newContent = element.transform.FindChild("NewContent");
+		if (newContent != null && newContent.renderer != null && newContent.renderer.enabled) marks += " (new)";
+		return marks;
 	}
 
 	// The text it shows; the beta overlay's frame rate and memory change every frame and are left out.

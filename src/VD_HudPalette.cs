@@ -90,6 +90,8 @@ public class VD_HudPalette : VD_HudElementTextured
 			hudManager.AddHudElement(colorBalls[i].name);
 		}
 		hudManager.AddHudElement(VD_HudColorBarCounter.Instance.name);
+		//the bar keeps its enabled state through resets (VD_HudColorBar.Reset): it comes enabled with the palette
+		VD_HudColorBarCounter.Instance.Enable();
 		hudManager.AddHudElement(fastAccess.name);
 		hudManager.AddHudElement(resetLevel.name);
 	}

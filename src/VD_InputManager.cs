@@ -489,6 +489,7 @@ public class VD_InputManager : VD_Manager
     public void ProcessKeyboardInputMainGame()
     {
         mTime += Time.deltaTime;
+        ProcessKeyboardPC();
     }
 	
 	private void UpdateMousePosition()

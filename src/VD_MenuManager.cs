@@ -1272,6 +1272,7 @@ public class VD_MenuManager : VD_Manager
 
         hudManager.AddHudElement("AchievementsButton");        
         hudManager.AddHudElement("ArtgalleryButton");
+        hudManager.AddHudElement("ArcadeButton");
 
         bool arcade_on = false;
 		bool artgallery_on = false;
@@ -1405,6 +1406,7 @@ public class VD_MenuManager : VD_Manager
 			hudManager.RemoveHudElement("FullVersionButton");
 		}
 		hudManager.RemoveHudElement("ArtgalleryButton");
+		hudManager.RemoveHudElement("ArcadeButton");
 		
 		if(aChangeHudElement)
 		{
@@ -1548,6 +1550,7 @@ public class VD_MenuManager : VD_Manager
 		hudManager.AddHudElement("MainMenu-Background");
 						
 		AddSettingsElements( aChangeHudElement );				
+		hudManager.AddHudElement("QualitySettingsButton");
 
 		if(aChangeHudElement)
 			hudManager.SetFocus("SelectLanguageButton");
@@ -1560,6 +1563,7 @@ public class VD_MenuManager : VD_Manager
 			
 		hudManager.RemoveHudElement("SettingsBackToMainMenu");			
 		hudManager.RemoveHudElement("MainMenu-Background");
+		hudManager.RemoveHudElement("QualitySettingsButton");
 						
 		RemoveSettingsElements( aChangeHudElement );				
 		
@@ -1576,6 +1580,7 @@ public class VD_MenuManager : VD_Manager
 		hudManager.AddHudElement("HudPauseBackground");
 		
 		AddSettingsElements( aChangeHudElement );
+		hudManager.AddHudElement("QualitySettingsButton");
 		
 		if(aChangeHudElement)
 			hudManager.SetFocus("SelectLanguageButton");
@@ -1616,6 +1621,7 @@ public class VD_MenuManager : VD_Manager
 
 		hudManager.RemoveHudElement("PauseSettingsBackToPauseMainMenu");	
 		hudManager.RemoveHudElement("HudPauseBackground");
+		hudManager.RemoveHudElement("QualitySettingsButton");
 
 		RemoveSettingsElements( aChangeHudElement );		
 
