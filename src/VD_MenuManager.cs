@@ -3194,6 +3194,7 @@ public class VD_MenuManager : VD_Manager
 
 			case GameState.Minigame:
                  aPlaySound = false;    
+                 OnPauseButtonAction();
                  break;	
             case GameState.MinigamePause:
                  SetGameState(GameState.Minigame);

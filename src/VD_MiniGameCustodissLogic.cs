@@ -351,8 +351,9 @@ public class VD_MiniGameCustodissLogic : VD_MiniGameController
 		bool lAumenta = true;
 
 		// Ends when the flag is set by StartNewRound from the button, or by Enter below; both
-		// paths submit the round score once.
-		while (!mGenerateNewRound)
+		// paths submit the round score once. PlayGameState may set the new round up (and clear the
+		// flag) before this resumes in the same frame: the round timer running again ends it too.
+		while (!mGenerateNewRound && !mUpdateRoundTimer)
 		{
 			float lConst = 0.5f * Time.deltaTime;
 			

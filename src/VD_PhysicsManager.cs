@@ -1313,7 +1313,8 @@ public class VD_PhysicsManager : VD_Manager
 	
 	public void EnablePhysicsObject(VD_Physics p)
 	{
-		if(p.id == -1)
+		// InitializeLevel forgets the collisions of the objects made before it (a minigame's pools).
+		if(p.id == -1 || !canCollisionDictonary.ContainsKey(p.id*maxKey+p.id))
 		{
 			SetIDAndPrecalculateCollisions(p);
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -63,10 +62,9 @@ public static class MinigameScenes
 		if (element is VD_HudText || element is VD_HudButtonWithText)
 		{
 			Add(level, "AssociatedText", go.transform, typeof(TextMesh), typeof(MeshRenderer));
-			FieldInfo custom = typeof(T).GetField("useCustomTextPack");
 			if (textID != null)
 			{
-				custom.SetValue(element, true);
+				typeof(T).GetField("useCustomTextPack").SetValue(element, true);
 				typeof(T).GetField("textPackID").SetValue(element, "Menu");
 				typeof(T).GetField("textID").SetValue(element, textID);
 			}
@@ -82,7 +80,13 @@ public static class MinigameScenes
 
 	public static VD_GraphicsSpriteWithMultipleAtlas Sprite(TestLevel level, string name, Transform parent, params string[] animations)
 	{
-		VD_GraphicsSpriteWithMultipleAtlas sprite = Drawn(level, name, parent, typeof(VD_GraphicsSpriteWithMultipleAtlas)).GetComponent<VD_GraphicsSpriteWithMultipleAtlas>();
+		return Animate(Drawn(level, name, parent, typeof(VD_GraphicsSpriteWithMultipleAtlas)), animations);
+	}
+
+	/// <summary>The sprite of an object: one blank atlas of 4 x 4 cells and these animations.</summary>
+	public static VD_GraphicsSpriteWithMultipleAtlas Animate(GameObject go, params string[] animations)
+	{
+		VD_GraphicsSpriteWithMultipleAtlas sprite = go.GetComponent<VD_GraphicsSpriteWithMultipleAtlas>();
 		sprite.atlases = new Texture[] { new Texture2D(32, 32) };
 		sprite.columns = 4;
 		sprite.rows = 4;
@@ -127,7 +131,7 @@ public static class MinigameScenes
 		Hud<VD_HudScoreLabel>(l, "ScoreLabel", "trymore");
 		Hud<VD_HudText>(l, "NewRecordLabel", "newrecord");
 		Hud<VD_HudButtonResetLevelMinigame>(l, "ResetLevel");
-		Hud<VD_HudMenuMinigameButton>(l, "BackToMainMenu").gameStateWhenPressed = GameState.ConfirmMinigameBackToMainMenu;
+		MenuButton(l, "BackToMainMenu", "backtomainmenu", GameState.ConfirmMinigameBackToMainMenu);
 		Hud<VD_HudElementTextured>(l, "ConfirmMinigameBackToMainMenuIcon");
 		Hud<VD_HudText>(l, "ConfirmMinigameBackToMainMenuLabel", "confirmbacktomainmenu");
 		MenuButton(l, "ConfirmMinigameBackToMainMenuNo", "no", GameState.MinigameFinish);
@@ -180,6 +184,7 @@ public static class MinigameScenes
 			Medals(logic, 10f, 30f, 60f);
 
 			GameObject player = Add(l, "PlayerCrawlaggar", null, typeof(VD_LogicPlayerCrawlaggar), typeof(VD_PhysicsCharacter));
+			player.GetComponent<VD_Logic>().initialState = LogicState.Walk;
 			player.transform.position = new Vector3(CrawlaggarX, floor, 0f);
 			Sprite(l, "CrawlaggarSprite", player.transform, "Chase", "Walk", "IceChase", "AttackMinigame:12", "DieMorphed");
 
@@ -193,7 +198,8 @@ public static class MinigameScenes
 				screen.transform.position = new Vector3(i * 120f, 0f, 0f);
 
 				GameObject box = Drawn(l, "Box", screen.transform, typeof(VD_LogicBoxCrawlaggar), typeof(VD_PhysicsSolidMovable), typeof(VD_GraphicsSprite));
-				box.transform.localPosition = new Vector3(0f, floor, 0f);
+				// Its bottom a little under the runner's, so that the physics checks it first: the box sees the hit.
+				box.transform.localPosition = new Vector3(0f, floor - 2f, 0f);
 				box.GetComponent<VD_PhysicsSolidMovable>().width = 20f;
 				box.GetComponent<VD_PhysicsSolidMovable>().height = 20f;
 				box.GetComponent<VD_GraphicsSprite>().animations = Animations("Idle", "Crash");
@@ -211,8 +217,7 @@ public static class MinigameScenes
 			}
 
 			GameObject voidSprite = Drawn(l, "VoidCrawlaggar", null, typeof(VD_LogicVoidSpriteCrawlaggar));
-			voidSprite.GetComponent<VD_GraphicsSpriteWithMultipleAtlas>().atlases = new Texture[] { new Texture2D(32, 32) };
-			voidSprite.GetComponent<VD_GraphicsSpriteWithMultipleAtlas>().animations = Animations("Chase");
+			Animate(voidSprite, "Chase");
 			Drawn(l, "VoidBackgroundMagentaFront", voidSprite.transform, typeof(VD_MagentaBackgroundMoving));
 			Add(l, "VoidKillTrigger", voidSprite.transform, typeof(VD_PhysicsTrigger), typeof(VD_Logic));
 
@@ -220,46 +225,343 @@ public static class MinigameScenes
 			Drawn(l, "TutorialMinigameJump", null, typeof(VD_LogicTutorialCrawlaggar));
 		});
 	}
+
+#region Custodiss
+	/// <summary>
+	/// Custodiss: the machine's head over the whole floor (its attack smashes every creature standing on
+	/// the floor), its two arms and eye; the object manager's pools of targets (Born) and friends
+	/// (Crawlaggar), asset prefabs as the scene's fields point at; the round HUD, the results counters and
+	/// the steel shutters. A round scores 10 a target, 50, 300 / seconds left and 100 x accuracy.
+	/// </summary>
+	public static TestLevel Custodiss()
+	{
+		return Level("Custodiss", delegate(TestLevel l)
+		{
+			float floor = TestLevel.TopOfRow(7);
+			VD_MiniGameCustodissLogic logic = Add(l, "MinigameLogic", null, typeof(VD_MiniGameCustodissLogic)).GetComponent<VD_MiniGameCustodissLogic>();
+			logic.mPuntuacionPorTarget = 10;
+			logic.mPuntuacionPorRonda = 50;
+			logic.mPuntuacionPorTimer = 300;
+			logic.mPuntuacionPorAccuracy = 100f;
+			logic.mMinVelocity = 20f;
+			logic.mSumRandomVelocity = 10f;
+			Medals(logic, 100f, 500f, 1000f);
+
+			GameObject head = Drawn(l, "CustodissMinigame", null, typeof(VD_LogicCustodissHeadCustodiss));
+			head.transform.position = new Vector3(0f, floor, 0f);
+			Animate(head, "Alert", "AttackStart:8", "AttackEnd");
+			head.GetComponent<VD_Logic>().initialState = LogicState.Alert;
+			head.GetComponent<VD_PhysicsTrigger>().width = TestLevel.ScreenWidth;
+			head.GetComponent<VD_PhysicsTrigger>().height = 40f;
+			foreach (string side in new string[] { "Left", "Right" })
+			{
+				GameObject arm = Add(l, "Arm " + side, head.transform);
+				GameObject top = Drawn(l, "Arm " + side + " Top", arm.transform, typeof(VD_LogicCustodissArmCustodiss), typeof(VD_PhysicsTriggerCustodiss));
+				top.transform.position = new Vector3(side == "Left" ? -120f : 120f, floor, 0f);
+				top.GetComponent<VD_LogicCustodissArmCustodiss>().isRightArm = side == "Right";
+				Animate(top, "Alert", "AttackStart:20", "AttackEnd");
+				top.GetComponent<VD_Logic>().initialState = LogicState.Alert;
+			}
+			Drawn(l, "Eye", head.transform, typeof(VD_LogicCustodissEyeCustodiss)).transform.position = new Vector3(0f, 60f, 0f);
+
+			VD_MiniGameCustodissObjectManager objects = Add(l, "ObjectManager", null, typeof(VD_MiniGameCustodissObjectManager)).GetComponent<VD_MiniGameCustodissObjectManager>();
+			objects.mTargetObjective = Engine.BuildPrefab(delegate
+			{
+				GameObject born = Add(l, "BornCustodiss", null, typeof(VD_LogicBornCustodiss));
+				Animate(Drawn(l, "BornAura", born.transform, typeof(VD_LogicBornAura), typeof(VD_GraphicsSpriteWithMultipleAtlas)), "Idle");
+				Add(l, "BornPhysics", born.transform, typeof(VD_PhysicsCharacter));
+				Sprite(l, "BornSprite", born.transform, "Idle", "Walk");
+				return born;
+			});
+			objects.mFriendObjetive = Engine.BuildPrefab(delegate
+			{
+				GameObject crawlaggar = Add(l, "CrawlaggarCustodiss", null, typeof(VD_LogicCrawlaggarCustodiss));
+				crawlaggar.GetComponent<VD_Logic>().initialState = LogicState.Walk;
+				Add(l, "CrawlaggarPhysics", crawlaggar.transform, typeof(VD_PhysicsCharacter));
+				Sprite(l, "CrawlaggarSprite", crawlaggar.transform, "Walk");
+				return crawlaggar;
+			});
+
+			Add(l, "ShakeCamera", null, typeof(VD_ShakeCamera), typeof(VD_Logic));
+			Drawn(l, "SteelBlindUp", null);
+			Drawn(l, "SteelBlindDown", null);
+			Drawn(l, "RecountQuad", null);
+			foreach (string tutorial in new string[] { "TutorialMinigameDown", "TutorialMinigameLeft", "TutorialMinigameRight" }) Drawn(l, tutorial, null, typeof(VD_LogicTutorialCrawlaggar));
+
+			Hud<VD_HudRoundCounter>(l, "RoundCounter");
+			Hud<VD_HudRoundsCounter>(l, "RoundsCounter");
+			Hud<VD_HudElementTextured>(l, "TimeRoundLogo");
+			Hud<VD_HudRoundsCounter>(l, "RoundsBetweenRoundCounter");
+			Hud<VD_HudElementTextured>(l, "KillsLogo");
+			Hud<VD_HudKillCounter>(l, "KillsCounter");
+			Hud<VD_HudElementTextured>(l, "TimeCounterLogo");
+			Hud<VD_HudTimeCounter>(l, "TimeCounter");
+			Hud<VD_HudElementTextured>(l, "AccuracyLogo");
+			Hud<VD_HudAccuracyCounter>(l, "AccuracyCounter");
+			Hud<VD_HudElementTextured>(l, "TotalCounterLogo");
+			Hud<VD_HudPointsInRound>(l, "TotalCounter");
+			Hud<VD_HudButtonNextRound>(l, "ButtonNextRound");
+		});
+	}
+#endregion
 #endregion
 }
 
 public class ArcadeTests
 {
-	[Fact]
-	public void Scratch()
+#region Helpers
+	/// <summary>
+	/// The game started with a profile (made through the menus) that has these minigames unlocked and new, as
+	/// clearing their levels leaves it, then started again: the main menu with that profile. The two minigame
+	/// scenes are registered.
+	/// </summary>
+	static void StartWithMinigames(params int[] minigames)
 	{
-		StringWriter log = new StringWriter();
 		HostGame.Start();
-		TestLevel level = MinigameScenes.Crawlaggar();
-		level.Register();
 		TestLevel.CreateProfile();
-		Program.output = log;
-		VD_GameWorldManager.Instance.LoadLevel("Crawlaggar", true);
-		Program.Settle();
-		Program.Run("state");
-		for (int i = 0; i < 40; i++)
+		foreach (int minigame in minigames)
 		{
-			if (i > 8 && i < 25) Program.PressKey(KeyCode.S);
-			VD_PhysicsCharacter p = VD_LogicPlayerCrawlaggar.Instance.GetComponentInChildren<VD_PhysicsCharacter>();
-			for (int f = 0; f < 10; f++)
-			{
-				Program.Step();
-				foreach (VD_LogicBoxCrawlaggar b in UnityEngine.Object.FindObjectsOfType(typeof(VD_LogicBoxCrawlaggar)))
-				{
-					VD_PhysicsSolidMovable bp = b.GetComponent<VD_PhysicsSolidMovable>();
-					VD_PhysicsCharacter pc = VD_LogicPlayerCrawlaggar.Instance.GetComponent<VD_PhysicsCharacter>();
-					System.Collections.IDictionary dict = (System.Collections.IDictionary)typeof(VD_PhysicsManager).GetField("canCollisionDictonary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(VD_PhysicsManager.Instance);
-					int maxKey = (int)typeof(VD_PhysicsManager).GetField("maxKey", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(VD_PhysicsManager.Instance);
-					System.Collections.IList enabledList = (System.Collections.IList)typeof(VD_PhysicsManager).GetField("enabledPhysicsObjects", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(VD_PhysicsManager.Instance);
-					if (Mathf.Abs(b.transform.position.x + 150f) < 40f && b.renderer.enabled) log.WriteLine(" inlist " + enabledList.Contains(bp) + " count " + enabledList.Count + " overlap " + bp.quad.Overlaps(pc.quad, 0f, 0f, bp.transform.position, pc.transform.position) + " ptype " + pc.GetType() + " boxistrigger " + bp.IsTrigger() + " hascheck " + bp.HasToCheckCollisions());
-					if (Mathf.Abs(b.transform.position.x + 150f) < 40f && b.renderer.enabled) log.WriteLine(" player en " + pc.IsEnabled() + " id " + pc.id + " ign " + pc.ignoreObjectCollisions + " q " + pc.quad.leftBound + "," + pc.quad.rightBound + "," + pc.quad.bottomBound + "," + pc.quad.topBound + " can " + dict[bp.id * maxKey + pc.id] + " layer " + pc.collisionLayer + " thisframe " + pc.enabledThisFrame + bp.enabledThisFrame + " pcoll " + pc.collisionInfo.HasCollisionsWithObjects() + " plast " + pc.GetLastPosition() + " ppos " + pc.transform.position + " vel " + pc.GetVelocity());
-					if (Mathf.Abs(b.transform.position.x + 150f) < 40f) log.WriteLine(" box " + b.transform.position + " last " + bp.GetLastPosition() + " r " + b.renderer.enabled + " " + b.GetCurrentState() + " en " + bp.IsEnabled() + " ign " + bp.ignoreObjectCollisions + " id " + bp.id + " q " + bp.quad.leftBound + "," + bp.quad.rightBound + "," + bp.quad.bottomBound + "," + bp.quad.topBound + " coll " + bp.collisionInfo.HasCollisionsWithObjects() + " reading " + bp.IsOnReadedTerrain() + bp.IsNotOnTerrain());
-				}
-			}
-			log.WriteLine("t " + Time.time + " state " + VD_MenuManager.Instance.GetGameState() + " pts " + VD_MiniGameController.Instance.GetPuntuation() + " player " + p.transform.position + " grounded " + p.IsGrounded() + " logic " + VD_LogicPlayerCrawlaggar.Instance.GetCurrentState());
+			VD_GameWorldManager.Instance.SetUnlockedMinigameHappened((UnlockedMinigames)minigame);
+			VD_GameWorldManager.Instance.SetUnviewedMinigame((ExtrasUnviewedMinigameEvents)(minigame - 1));
 		}
-		Program.Run("state");
-		foreach (Exception e in Engine.Exceptions) log.WriteLine(e.ToString());
-		File.WriteAllText("/tmp/arcade-scratch.txt", log.ToString());
+		VD_ProfileManager.Instance.SaveIfNeeded();
+		Restart();
+	}
+
+	// A new start of the game on the same persistent data; the minigame scenes registered again.
+	static void Restart()
+	{
+		Program.Start();
+		Program.Settle();
+		MinigameScenes.Crawlaggar().Register();
+		MinigameScenes.Custodiss().Register();
+	}
+
+	/// <summary>Opens a minigame from the main menu through the arcade, and waits for its intro to end.</summary>
+	static void OpenFromArcade(string minigame)
+	{
+		Program.Run("touch ArcadeButton");
+		Program.Run("touch " + minigame);
+		StepUntil(delegate { return VD_HudManager.Instance.HasHudElement("Puntuaciones"); }, 400);
+	}
+
+	static bool StepUntil(Func<bool> done, int maxFrames, Action everyFrame = null)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++)
+		{
+			if (everyFrame != null) everyFrame();
+			Program.Step();
+		}
+		return done();
+	}
+
+	static GameState State()
+	{
+		return VD_MenuManager.Instance.GetGameState();
+	}
+
+	static string Text(string element)
+	{
+		return VD_HudManager.Instance.GetHudElement(element).transform.FindChild("AssociatedText").GetComponent<TextMesh>().text;
+	}
+
+	static int Score()
+	{
+		return (int)VD_MiniGameController.Instance.GetPuntuation();
+	}
+
+	// Plays until the runner dies: bites (Down) each box that comes near while asked to.
+	static void PlayCrawlaggarUntilTheEnd(Func<bool> bite)
+	{
+		Assert.True(StepUntil(delegate { return State() == GameState.MinigameFinish; }, 1500, delegate
+		{
+			if (!bite() || VD_LogicPlayerCrawlaggar.Instance.GetCurrentState() == LogicState.Attack) return;
+			foreach (VD_LogicBoxCrawlaggar box in UnityEngine.Object.FindObjectsOfType(typeof(VD_LogicBoxCrawlaggar)))
+			{
+				float distance = box.transform.position.x - MinigameScenes.CrawlaggarX;
+				if (box.renderer.enabled && distance > 0f && distance < 60f) Program.PressKey(KeyCode.DownArrow);
+			}
+		}));
+	}
+#endregion
+
+	[Fact]
+	public void TheArcadeShowsTheUnlockedMinigamesWithTheirRecordsAndTrophiesAndOpensOne()
+	{
+		StartWithMinigames(1, 5);
+		VD_ProfileManager.Instance.SetMinigamePoints("Custodiss", 1234);
+		VD_ProfileManager.Instance.SetMinigameTrophy("Custodiss", "plata");
+		VD_HudButtonLoadLevelMinigame custodiss = GameObject.Find("Custodiss").GetComponent<VD_HudButtonLoadLevelMinigame>();
+		custodiss.TrophyPlata = new Mesh();
+
+		Program.Run("touch ArcadeButton");
+
+		Assert.Equal(GameState.ExtrasMenu, State());
+		List<string> shown = new List<string>();
+		foreach (VD_HudElement element in Program.ShownElements()) shown.Add(element.name);
+		foreach (string name in new string[] { "Crawlaggar", "Vaccumore", "Shyphonith", "Klimeth", "Custodiss", "ArcadeMachine", "RecordPoints", "ExtrasBackToMainMenu" }) Assert.Contains(name, shown);
+		Assert.True(VD_HudManager.Instance.GetHudElement("Crawlaggar").isTouchable);
+		Assert.False(VD_HudManager.Instance.GetHudElement("Vaccumore").isTouchable);
+		Assert.True(GameObject.Find("Crawlaggar").transform.FindChild("NewContent").renderer.enabled);
+		Assert.False(GameObject.Find("CrawlaggarTrophy").renderer.enabled);
+		Assert.True(GameObject.Find("CustodissTrophy").renderer.enabled);
+		Assert.Same(custodiss.TrophyPlata, GameObject.Find("CustodissTrophy").GetComponent<MeshFilter>().sharedMesh);
+		Assert.Equal("0", Text("RecordPoints"));
+
+		// A locked minigame takes no touch; an unlocked one shows its record when pressed and opens when released.
+		Program.Run("touch Vaccumore");
+		Assert.Equal(GameState.ExtrasMenu, State());
+		Input.SetTouches(new UnityEngine.Touch(0, TestLevel.ScreenPoint("Custodiss", 0.5f, 0.5f), TouchPhase.Began));
+		Program.Step();
+		Assert.Equal("1.234", Text("RecordPoints"));
+		Program.Settle();
+
+		Assert.Equal("Custodiss", Application.loadedLevelName);
+		Assert.Equal(GameState.Minigame, State());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void WithoutAnUnlockedMinigameTheArcadeStaysClosed()
+	{
+		StartWithMinigames();
+
+		Assert.False(VD_HudManager.Instance.GetHudElement("ArcadeButton").isTouchable);
+		Program.Run("touch ArcadeButton");
+
+		Assert.Equal(GameState.MainMenu, State());
+	}
+
+	[Fact]
+	public void CrawlaggarIsPlayedWithTheKeysAndItsBestScoreAndTrophyAreSaved()
+	{
+		StartWithMinigames(1);
+		OpenFromArcade("Crawlaggar");
+		Assert.False(VD_GameWorldManager.Instance.UnviewedMinigameHappened(ExtrasUnviewedMinigameEvents.HasUnViewedMinigame1));
+		VD_PhysicsCharacter runner = VD_LogicPlayerCrawlaggar.Instance.GetComponent<VD_PhysicsCharacter>();
+		float floor = runner.transform.position.y;
+
+		float top = floor;
+		Program.PressKey(KeyCode.Space);
+		StepUntil(delegate { return false; }, 20, delegate { top = Mathf.Max(top, runner.transform.position.y); });
+		Assert.True(top > floor + 10f, "jumped to " + top);
+		Assert.Equal(floor, runner.transform.position.y);
+
+		// Bite until a box has been bitten (10 points), then let the next box run into the Crawlaggar.
+		PlayCrawlaggarUntilTheEnd(delegate { return Score() < 10; });
+
+		int score = Score();
+		Assert.True(score >= 10);
+		Assert.Equal(score.ToString(), Text("FinalScore"));
+		Assert.True(VD_HudManager.Instance.HasHudElement("NewRecordLabel"));
+		Assert.Equal(score, VD_ProfileManager.Instance.GetMinigamePoints("Crawlaggar"));
+		Assert.Equal("bronce", VD_ProfileManager.Instance.GetMinigameTrophy("Crawlaggar"));
+		Assert.Empty(Engine.Exceptions);
+
+		// Back in the arcade (the profile is written on the way), the record and the trophy are shown, and kept.
+		Program.Run("touch BackToMainMenu");
+		Program.Run("touch ConfirmMinigameBackToMainMenuYes");
+		Assert.Equal(score.ToString(), Text("RecordPoints"));
+		Assert.True(GameObject.Find("CrawlaggarTrophy").renderer.enabled);
+		Restart();
+		Assert.Equal(score, VD_ProfileManager.Instance.GetMinigamePoints("Crawlaggar"));
+		Assert.Equal("bronce", VD_ProfileManager.Instance.GetMinigameTrophy("Crawlaggar"));
+	}
+
+	[Fact]
+	public void AGameUnderTheRecordKeepsTheRecordAndItsTrophy()
+	{
+		StartWithMinigames(1);
+		VD_ProfileManager.Instance.SetMinigamePoints("Crawlaggar", 500);
+		VD_ProfileManager.Instance.SetMinigameTrophy("Crawlaggar", "oro");
+		OpenFromArcade("Crawlaggar");
+
+		PlayCrawlaggarUntilTheEnd(delegate { return false; });
+
+		Assert.Equal(0, Score());
+		Assert.Equal("Try more", Text("ScoreLabel"));
+		Assert.False(VD_HudManager.Instance.HasHudElement("NewRecordLabel"));
+		Assert.Equal(500, VD_ProfileManager.Instance.GetMinigamePoints("Crawlaggar"));
+		Assert.Equal("oro", VD_ProfileManager.Instance.GetMinigameTrophy("Crawlaggar"));
+	}
+
+	[Fact]
+	public void CustodissPlaysRoundsWithTheirCounterAndScoreAndSavesTheBest()
+	{
+		StartWithMinigames(5);
+		OpenFromArcade("Custodiss");
+		Program.Frames(2);
+		Assert.Equal("Round: 1", Text("RoundsCounter"));
+
+		// The head smashes what stands on the floor: round 1 has one target and no friend.
+		int frame = 0;
+		Assert.True(StepUntil(delegate { return VD_HudManager.Instance.HasHudElement("ButtonNextRound"); }, 900, delegate
+		{
+			if (frame++ % 30 == 0) Program.PressKey(KeyCode.S);
+		}));
+		Assert.Equal("1", Text("KillsCounter"));
+		Assert.Equal("100%", Text("AccuracyCounter"));
+		int roundScore = int.Parse(Text("TotalCounter"));
+		Assert.True(roundScore > 60);
+		Assert.Equal(0, Score());
+
+		Program.Run("touch ButtonNextRound");
+
+		Assert.False(VD_HudManager.Instance.HasHudElement("ButtonNextRound"));
+		Assert.Equal("Round: 2", Text("RoundsCounter"));
+		Assert.Equal(roundScore, Score());
+		Assert.Equal(roundScore.ToString(), Text("Puntuaciones"));
+
+		// Round 2 has a friend among the targets: smashing it ends the game.
+		frame = 0;
+		Assert.True(StepUntil(delegate { return State() == GameState.MinigameFinish; }, 900, delegate
+		{
+			if (frame++ % 30 == 0) Program.PressKey(KeyCode.DownArrow);
+		}));
+		Assert.Equal(roundScore, Score());
+		Assert.Equal(roundScore, VD_ProfileManager.Instance.GetMinigamePoints("Custodiss"));
+		Assert.Equal("bronce", VD_ProfileManager.Instance.GetMinigameTrophy("Custodiss"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void AMinigamePausesResumesRetriesAndGoesBackToTheArcade()
+	{
+		StartWithMinigames(1);
+		OpenFromArcade("Crawlaggar");
+
+		Program.PressKey(KeyCode.Escape);
+		Program.Settle();
+		Assert.Equal(GameState.MinigamePause, State());
+		Assert.True(VD_GameWorldManager.Instance.IsPaused());
+		Program.Run("touch HudPauseMinigameResumeGame");
+		Assert.Equal(GameState.Minigame, State());
+
+		// Retry from the pause menu, after its confirmation: the minigame starts over with its intro.
+		PlayCrawlaggarUntilTheEnd(delegate { return Score() < 10; });
+		Program.Run("touch ResetLevel");
+		Assert.Equal(GameState.Minigame, State());
+		Assert.Equal(0, Score());
+		Assert.True(VD_HudManager.Instance.HasHudElement("MinigameTitle"));
+		StepUntil(delegate { return VD_HudManager.Instance.HasHudElement("Puntuaciones"); }, 400);
+		Program.PressKey(KeyCode.Escape);
+		Program.Run("touch HudPauseMinigameResetLevel");
+		Assert.Equal(GameState.ConfirmPauseMinigameResetLevel, State());
+		Program.Run("touch ConfirmPauseMinigameResetLevelYes");
+		Assert.Equal(GameState.Minigame, State());
+		Assert.True(VD_HudManager.Instance.HasHudElement("MinigameTitle"));
+
+		// Game over, then back to the arcade after the confirmation.
+		StepUntil(delegate { return VD_HudManager.Instance.HasHudElement("Puntuaciones"); }, 400);
+		PlayCrawlaggarUntilTheEnd(delegate { return false; });
+		Program.Run("touch BackToMainMenu");
+		Assert.Equal(GameState.ConfirmMinigameBackToMainMenu, State());
+		Program.Run("touch ConfirmMinigameBackToMainMenuYes");
+
+		Assert.Equal("Menu", Application.loadedLevelName);
+		Assert.Equal(GameState.ExtrasMenu, State());
+		Assert.True(VD_HudManager.Instance.HasHudElement("Crawlaggar"));
+		Assert.Equal(10, VD_ProfileManager.Instance.GetMinigamePoints("Crawlaggar"));
+		Assert.Empty(Engine.Exceptions);
 	}
 }

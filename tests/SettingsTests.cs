@@ -1,4 +1,3 @@
-using System;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -73,13 +72,12 @@ public class SettingsTests
 		return null;
 	}
 
-	static TestLevel PlayLevel(string controls)
+	// A level in play with a floor, its profile on two-finger controls.
+	static void PlayLevel()
 	{
 		TestLevel level = new TestLevel();
 		level.Floor(8);
-		level.controls = controls;
 		level.Start();
-		return level;
 	}
 	#endregion
 
@@ -113,7 +111,7 @@ public class SettingsTests
 	[Fact]
 	public void ChoosingALanguageInThePauseSettingsGoesBackToThePauseSettingsInIt()
 	{
-		PlayLevel("TwoFingers");
+		PlayLevel();
 
 		Program.Run("touch HudPause");
 		Program.Run("touch HudPauseSettingsMenu");
@@ -165,7 +163,7 @@ public class SettingsTests
 	[Fact]
 	public void ChoosingControlsInThePauseSettingsChangesThePlayHudAndIsSaved()
 	{
-		PlayLevel("TwoFingers");
+		PlayLevel();
 		string folder = Application.persistentDataPath;
 		Assert.True(Shown("HudSlider") && Shown("HudJump"));
 
