@@ -206,18 +206,44 @@ public class VD_Physics : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Records that this object met the other one on the given side and tells the components of this
-	/// object (ApplyObjectEffect). Subclasses that move also separate themselves from it.
+	/// Records that this object met the other one on the given side, and the other one records it on
+	/// the opposite side (once this one has moved out of it, the other no longer meets it in its own
+	/// turn). Subclasses that move also separate themselves from it.
 	/// </summary>
 	public virtual void AddCollisionWithObject(Direction direction, VD_Physics other)
 	{
+		RecordCollisionWithObject(direction, other);
+		other.RecordCollisionWithObject(GetOppositeDirection(direction), this);
+	}
+
+	// Keeps the contact once a step, whichever of the two found it, and tells the components of this
+	// object (ApplyObjectEffect).
+	public void RecordCollisionWithObject(Direction direction, VD_Physics other)
+	{
+		List<VD_Collision> collisions = collisionInfo.GetDirectionInfo(direction).collisionsWithObjects;
+		for (int i = 0; i < collisions.Count; i++)
+		{
+			if (collisions[i].otherObject == other)
+				return;
+		}
 		VD_Collision collision = new VD_Collision();
 		collision.hasCollided = true;
 		collision.collisionColor = TerrainColor.Object;
 		collision.otherObject = other;
 		collision.direction = direction;
-		collisionInfo.GetDirectionInfo(direction).collisionsWithObjects.Add(collision);
+		collisions.Add(collision);
 		SendMessage("ApplyObjectEffect", collision, SendMessageOptions.DontRequireReceiver);
+	}
+
+	static Direction GetOppositeDirection(Direction direction)
+	{
+		switch(direction)
+		{
+			case Direction.Floor: return Direction.Roof;
+			case Direction.Roof: return Direction.Floor;
+			case Direction.Left: return Direction.Right;
+			default: return Direction.Left;
+		}
 	}
 
 	public virtual void NotifyOverlaping(VD_Physics overlappingObject)

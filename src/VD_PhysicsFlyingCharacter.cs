@@ -19,6 +19,12 @@ public class VD_PhysicsFlyingCharacter : VD_PhysicsMovable
 		base.Initialize();
 	}
 
+	// A flyer is placed by its logic (a Fillior sends its minions out from itself each time): it
+	// saves no place to go back to on a reset.
+	public override void SaveState()
+	{
+	}
+
 	public override void Reset()
 	{
 		base.Reset();

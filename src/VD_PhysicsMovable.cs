@@ -9,6 +9,8 @@
  * have their own friction, red burns it. Against other objects it stands on them, stops under them
  * and beside them; when it walks into a movable that is not a character it pushes it, and the
  * pushed one moves against the terrain (a brown floor holds it in place).
+ * A reset (of the level, or of the object by its logic) puts it back where it was when the Born
+ * reached the last checkpoint (SaveState), or where the scene put it before that.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -42,11 +44,26 @@ public class VD_PhysicsMovable : VD_Physics
 	protected bool beingPushedLeft;
 	protected bool beingPushedRight;
 	protected float timeSinceGreenSidesCollision;
+
+	private Vector3 savedPosition;
+	private bool hasSavedPosition;
 	#endregion
 
 	#region Reset
+	// Sent to every object when the Born reaches a checkpoint.
+	public virtual void SaveState()
+	{
+		savedPosition = transform.localPosition;
+		hasSavedPosition = true;
+	}
+
+	// The first reset (the level starting, or the object made) saves the place it was given.
 	public override void Reset()
 	{
+		if (hasSavedPosition)
+			transform.localPosition = savedPosition;
+		else
+			SaveState();
 		base.Reset();
 		velocityLastFrame = Vector3.zero;
 		velocityTwoFramesAgo = Vector3.zero;
@@ -394,21 +411,14 @@ public class VD_PhysicsMovable : VD_Physics
 		transform.position = position;
 	}
 
-	// Moves this object by amount because pusher walked into it; returns how far it went.
+	// Moves this object by amount because pusher walked into it (which recorded the contact for both);
+	// returns how far it went.
 	private float Push(float amount, VD_Physics pusher)
 	{
-		Direction pushedSide = (amount > 0f) ? Direction.Left : Direction.Right;
 		if (amount > 0f)
 			beingPushedLeft = true;
 		else
 			beingPushedRight = true;
-
-		VD_Collision collision = new VD_Collision();
-		collision.hasCollided = true;
-		collision.collisionColor = TerrainColor.Object;
-		collision.otherObject = pusher;
-		collision.direction = pushedSide;
-		collisionInfo.GetDirectionInfo(pushedSide).collisionsWithObjects.Add(collision);
 
 		if (!IsOnAir() && groundColor == TerrainColor.Brown)
 			return 0f;

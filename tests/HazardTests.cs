@@ -271,6 +271,16 @@ public class HazardTests
 	}
 
 	[Fact]
+	public void TheBornWalkingIntoAFilliorsSideIsKilledByIt()
+	{
+		// The Born meets the Fillior and moves itself back out of it: the Fillior sees the contact on its side too.
+		Play(Level(delegate(TestLevel l) { Fillior(l, -100f).mandakkarMax = 0; }));
+
+		WalkUntil(true, IsDying, 120);
+		AssertDiesAndRespawns(Dying.Normal);
+	}
+
+	[Fact]
 	public void AFilliorSpawnsAMandakkarThatChargesAndKillsTheBorn()
 	{
 		VD_LogicFillior fillior = null;
@@ -463,20 +473,23 @@ public class HazardTests
 		AssertDiesAndRespawns(Dying.Normal);
 	}
 
+	/// <summary>A box that can be pushed: its logic, its body and its sprite.</summary>
+	static VD_LogicBox Box(TestLevel l, float x)
+	{
+		GameObject go = At(l.Add("Box", typeof(VD_LogicBox)), x, floorY);
+		Child(l, "Body", go.transform, typeof(VD_PhysicsMovable));
+		VD_GraphicsSprite sprite = Child(l, "Sprite", go.transform, typeof(VD_GraphicsSprite), typeof(MeshRenderer)).GetComponent<VD_GraphicsSprite>();
+		sprite.columns = 4;
+		sprite.rows = 4;
+		sprite.animations = new VD_GraphicsSprite.TSpriteAnimation[] { Animation("Idle", 1), Animation("Crash", 10) };
+		return go.GetComponent<VD_LogicBox>();
+	}
+
 	[Fact]
 	public void ABoxOnRedPaintBurnsBreaksAndComesBack()
 	{
 		VD_LogicBox box = null;
-		TestLevel level = Level(delegate(TestLevel l)
-		{
-			GameObject go = At(l.Add("Box", typeof(VD_LogicBox)), -60f, floorY);
-			Child(l, "Body", go.transform, typeof(VD_PhysicsMovable));
-			VD_GraphicsSprite sprite = Child(l, "Sprite", go.transform, typeof(VD_GraphicsSprite), typeof(MeshRenderer)).GetComponent<VD_GraphicsSprite>();
-			sprite.columns = 4;
-			sprite.rows = 4;
-			sprite.animations = new VD_GraphicsSprite.TSpriteAnimation[] { Animation("Idle", 1), Animation("Crash", 10) };
-			box = go.GetComponent<VD_LogicBox>();
-		});
+		TestLevel level = Level(delegate(TestLevel l) { box = Box(l, -60f); });
 		Play(level, GameEvent.GetBlueColor, GameEvent.GetRedColor);
 		VD_PhysicsMovable body = box.GetComponentInChildren<VD_PhysicsMovable>();
 
@@ -487,6 +500,35 @@ public class HazardTests
 		Assert.True(StepUntil(delegate { return box.GetCurrentState() == LogicState.Idle; }, 60));
 		Assert.True(body.IsEnabled());
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void APushedBoxIsBackWhereItWasAtTheCheckpointWhenTheBornDies()
+	{
+		VD_LogicCheckPoint checkPoint = null;
+		VD_LogicBox box = null;
+		Play(Level(delegate(TestLevel l)
+		{
+			box = Box(l, -140f);
+			checkPoint = l.AddCheckPoint("CheckPoint", new Vector3(-60f, floorY, 0f), false);
+			checkPoint.initialState = LogicState.NeverActivated;
+			At(l.Add("Spikes", typeof(VD_Spikes)), 20f, floorY);
+		}));
+		Transform body = box.GetComponentInChildren<VD_PhysicsMovable>().transform;
+
+		// Where the box is at the end of the frame in which the Born reaches the checkpoint (WalkUntil steps once more).
+		float atCheckPoint = float.NaN;
+		Assert.True(WalkUntil(true, delegate
+		{
+			if (float.IsNaN(atCheckPoint) && VD_GameWorldManager.Instance.GetCurrentCheckPoint() == checkPoint) atCheckPoint = body.position.x;
+			return !float.IsNaN(atCheckPoint);
+		}, 120));
+		Assert.True(atCheckPoint > -120f);
+		WalkUntil(true, IsDying, 120);
+		Assert.True(body.position.x > atCheckPoint + 20f);
+		AssertDiesAndRespawns(Dying.Normal);
+		Assert.Equal(atCheckPoint, body.position.x, 1);
+		Assert.Equal(floorY, body.position.y, 1);
 	}
 
 	[Fact]
@@ -526,7 +568,8 @@ public class HazardTests
 			door = go.GetComponent<VD_AnimatedDoor>();
 		}));
 
-		// Nothing in the code sends these messages: a scene's caller does.
+		// Nothing in the code sends these messages: the one trigger that sends messages by name, VD_LogicTriggerActFunc,
+		// takes only a VD_LogicSkeltogoth as its reciever, so no scene can point it at a door.
 		door.SendMessage("HeyActivated");
 		Program.Frames(60);
 		Assert.True(door.animation.isPlaying);

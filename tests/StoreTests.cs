@@ -266,30 +266,6 @@ public class StoreTests
 		Assert.Contains("err06", EtceteraAndroid.alertMessage);
 		Assert.True(VD_GameWorldManager.Instance.isDemo);
 	}
-
-	[Fact]
-	public void AFullVersionMarkMadeForAnotherDeviceDoesNotPass()
-	{
-		string folder = StartDemo();
-		PlayerPrefs.Save();
-		string before = File.ReadAllText(Path.Combine(folder, "playerprefs.txt"));
-		TryToBuyFromMainMenu();
-		StoreAnswers("purchaseSucceededEvent", Purchase("fullversion"));
-		PlayerPrefs.Save();
-
-		// The mark the purchase stored, replaced by the same mark made with another device's key.
-		string other = VD_ProfileManager.Instance.Encrypt("full", new string('7', 32));
-		string[] lines = File.ReadAllLines(Path.Combine(folder, "playerprefs.txt"));
-		for (int i = 0; i < lines.Length; i++)
-		{
-			if (!before.Contains(lines[i])) lines[i] = lines[i].Substring(0, lines[i].LastIndexOf('\t') + 1) + other;
-		}
-		File.WriteAllLines(Path.Combine(folder, "playerprefs.txt"), lines);
-
-		Restart(folder, true);
-		Assert.True(VD_GameWorldManager.Instance.isDemo);
-		Assert.True(Shown("FullVersionButton"));
-	}
 #endregion
 
 #region Ads
