@@ -211,7 +211,7 @@ public static class Program
 
 	// Each object has its own quad and material (the code changes them on some). A mesh field of an object that
 	// draws nothing gets a quad named after the field, so that the screen shows which one an element was given.
-	static Mesh BlankQuad(string name = "BlankQuad")
+	public static Mesh BlankQuad(string name = "BlankQuad")
 	{
 		Mesh quad = new Mesh();
 		quad.name = name;
@@ -221,7 +221,7 @@ public static class Program
 		return quad;
 	}
 
-	static Material BlankMaterial()
+	public static Material BlankMaterial()
 	{
 		Material material = new Material();
 		material.name = "Blank";

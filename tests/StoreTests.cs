@@ -94,11 +94,6 @@ public class StoreTests
 		level.nextLevelNumber = nextLevelNumber;
 		level.Floor(8);
 		level.changeLevelAt = new Vector3(level.respawn.x, TestLevel.TopOfRow(7), 0f);
-		// The trigger's lists left empty, as the engine's serializer leaves them (the host's FillSerialized).
-		level.addObjects = delegate(TestLevel l)
-		{
-			if (l.changeLevel != null) typeof(Program).GetMethod("FillSerialized", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { l.changeLevel, l.changeLevel.gameObject, 0 });
-		};
 		level.Register();
 		return level;
 	}

@@ -164,25 +164,9 @@ public class TestLevel
 		{
 			if (go.GetComponent(type) == null) go.AddComponent(type);
 		}
-		if (go.GetComponent<MeshFilter>() != null && go.GetComponent<MeshFilter>().sharedMesh == null) go.GetComponent<MeshFilter>().sharedMesh = Quad();
-		if (go.GetComponent<Renderer>() != null && go.renderer.sharedMaterial == null) go.renderer.sharedMaterial = BlankMaterial();
+		if (go.GetComponent<MeshFilter>() != null && go.GetComponent<MeshFilter>().sharedMesh == null) go.GetComponent<MeshFilter>().sharedMesh = Program.BlankQuad();
+		if (go.GetComponent<Renderer>() != null && go.renderer.sharedMaterial == null) go.renderer.sharedMaterial = Program.BlankMaterial();
 		return go;
-	}
-
-	static Mesh Quad()
-	{
-		Mesh quad = new Mesh();
-		quad.vertices = new Vector3[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
-		quad.uv = new Vector2[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
-		quad.triangles = new int[] { 0, 2, 1, 2, 3, 1 };
-		return quad;
-	}
-
-	static Material BlankMaterial()
-	{
-		Material material = new Material();
-		material.mainTexture = new Texture2D(32, 32);
-		return material;
 	}
 
 	void Build()
