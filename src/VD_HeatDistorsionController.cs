@@ -20,7 +20,7 @@ public class VD_HeatDistorsionController : VD_LogicBornTrigger
 	public override void Reset()
 	{
 		base.Reset();
-		if(!physics.quad.IsPointInsideQuad(gameWorldManager.GetCurrentCheckPointRespawnPosition()))
+		if(!physics.quad.IsPointInsideQuad(gameWorldManager.GetCurrentCheckPointRespawnPosition() - physics.transform.position))
 		{
 			currentStrength = 0;
 		}
