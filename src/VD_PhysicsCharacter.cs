@@ -386,7 +386,8 @@ public class VD_PhysicsCharacter : VD_PhysicsMovable
 	}
 
 	// Looks for brown terrain on one side of the body, no farther than margin; when found the body
-	// is moved against it.
+	// is moved against it. The rows start where the feet were before this frame's fall, which has
+	// sunk them into the floor.
 	private bool FindBrown(Direction direction, float margin)
 	{
 		if (!IsOnReadedTerrain())
@@ -396,7 +397,7 @@ public class VD_PhysicsCharacter : VD_PhysicsMovable
 		Vector3 position = transform.position;
 		float epsilonX = 0.01f * terrain.terrainPixelToWorldFactor.x;
 		float epsilonY = 0.01f * terrain.terrainPixelToWorldFactor.y;
-		int bottomRow = terrain.CalculatePixelY(position.y + quad.bottomBound + epsilonY);
+		int bottomRow = terrain.CalculatePixelY(lastPosition.y + quad.bottomBound + epsilonY);
 		int topRow = terrain.CalculatePixelY(position.y + quad.topBound - epsilonY);
 		TerrainColor color;
 		float terrainCoordinate;

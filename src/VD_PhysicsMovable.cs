@@ -202,7 +202,7 @@ public class VD_PhysicsMovable : VD_Physics
 
 				float absAngle = Mathf.Abs(angle);
 				isSliding = absAngle > physicsManager.maxTerrainAngle
-					&& (absAngle < physicsManager.maxSlidingAngleIfNotBorder || terrain.NearAnglesAreSlope(angle < 0 ? Direction.Left : Direction.Right, (int)colorPixel.x, pixelH));
+					&& absAngle < physicsManager.maxSlidingAngleIfNotBorder && terrain.NearAnglesAreSlope(angle < 0 ? Direction.Left : Direction.Right, (int)colorPixel.x, pixelH);
 				isSlidingRight = angle < 0;
 			}
 		}

@@ -359,6 +359,39 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void TheBornThatLandsOverALedgesEdgeWithRightHeldWalksOnAlongTheLedge()
+	{
+		TestLevel level = new TestLevel();
+		level.Floor(6);
+		level.Fill(0, 60, 6, 127, 10, TestLevel.Solid);
+		float edge = TestLevel.World(0, 60, 0).x - TestLevel.PixelWidth * 0.5f;
+		level.respawn = new Vector3(edge - 2f, TestLevel.TopOfRow(10) + 10f, 0f);
+		level.Start(false);
+
+		TestLevel.Hold("HudSlider", 0.8f, 30);
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.True(Body().GetPosition().x > edge + 40f, "x " + Body().GetPosition().x);
+		Assert.Equal(TestLevel.TopOfRow(10), Body().GetPosition().y, 2);
+	}
+
+	[Fact]
+	public void TheBornSlidesDownASlopeSteeperThanTheTerrainAngleLimit()
+	{
+		TestLevel level = FloorLevel();
+		// Down to the right, 4 rows a column: the terrain reads it at 63 degrees.
+		for (int x = 30; x < 60; x++) level.Fill(0, x, 8, x, 8 + (60 - x) * 4, TestLevel.Solid);
+		level.respawn = new Vector3(TestLevel.World(0, 50, 0).x, TestLevel.TopOfRow(8 + 40) + 5f, 0f);
+		level.Start(false);
+
+		Program.Frames(40);
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.True(Body().GetPosition().x > TestLevel.World(0, 60, 0).x, "x " + Body().GetPosition().x);
+		Assert.Equal(TestLevel.TopOfRow(7), Body().GetPosition().y, 2);
+	}
+
+	[Fact]
 	public void TheCameraFollowsTheBornIntoTheNextScreenAndBack()
 	{
 		TestLevel level = FloorLevel();
