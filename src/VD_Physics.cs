@@ -8,8 +8,9 @@
  * A plain VD_Physics does not move by itself: it is a solid that its logic may move by its
  * transform (the collisions still see how far it went since the last step); the objects that move
  * by velocity are VD_PhysicsMovable and its subclasses.
- * Initialize (sent by the logic of the object) reads the managers, resets the object and enables
- * it; Reset does not change whether the object is enabled, the logic decides that.
+ * Initialize (sent by the logic of the object, or run by the first Enable of a body that no logic
+ * initialized) reads the managers, resets the object and enables it; Reset does not change whether
+ * the object is enabled, the logic decides that.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -52,6 +53,7 @@ public class VD_Physics : MonoBehaviour
 	protected bool canMove = true;
 
 	private bool isEnabled;
+	private bool isInitialized;
 	private float redCounter;
 	private bool burnThisFrame;
 	private bool forceUnattachAllParticles;
@@ -71,6 +73,7 @@ public class VD_Physics : MonoBehaviour
 
 	public virtual void Initialize()
 	{
+		isInitialized = true;
 		physicsManager = VD_PhysicsManager.Instance;
 		gameWorldManager = VD_GameWorldManager.Instance;
 		quad.SetQuadParameters(new Vector3(0f, height * 0.5f, 0f), width, height);
@@ -103,6 +106,12 @@ public class VD_Physics : MonoBehaviour
 	#region Enable
 	public virtual void Enable()
 	{
+		// A body that no logic initialized (a trigger on a child of the logic it tells) starts here.
+		if (!isInitialized)
+		{
+			Initialize();
+			return;
+		}
 		if (!isEnabled)
 			lastPosition = transform.position;
 		isEnabled = true;

@@ -256,10 +256,15 @@ public static class MinigameScenes
 			foreach (string side in new string[] { "Left", "Right" })
 			{
 				GameObject arm = Add(l, "Arm " + side, head.transform);
-				GameObject top = Drawn(l, "Arm " + side + " Top", arm.transform, typeof(VD_LogicCustodissArmCustodiss), typeof(VD_PhysicsTriggerCustodiss));
+				GameObject top = Drawn(l, "Arm " + side + " Top", arm.transform, typeof(VD_LogicCustodissArmCustodiss));
 				top.transform.position = new Vector3(side == "Left" ? -120f : 120f, floor, 0f);
+				// The reach: a trigger on a child of the arm, which hears what it meets.
+				VD_PhysicsTriggerCustodiss reach = Add(l, "Reach", top.transform, typeof(VD_PhysicsTriggerCustodiss)).GetComponent<VD_PhysicsTriggerCustodiss>();
+				reach.transform.localPosition = Vector3.zero;
+				reach.width = 120f;
+				reach.height = 40f;
 				top.GetComponent<VD_LogicCustodissArmCustodiss>().isRightArm = side == "Right";
-				Animate(top, "Alert", "AttackStart:20", "AttackEnd");
+				Animate(top, "Alert", "AttackStart:20", "AttackEnd").atlases = new Texture[] { new Texture2D(32, 32), new Texture2D(32, 32) };
 				top.GetComponent<VD_Logic>().initialState = LogicState.Alert;
 			}
 			Drawn(l, "Eye", head.transform, typeof(VD_LogicCustodissEyeCustodiss)).transform.position = new Vector3(0f, 60f, 0f);
@@ -521,6 +526,28 @@ public class ArcadeTests
 		Assert.Equal(roundScore, Score());
 		Assert.Equal(roundScore, VD_ProfileManager.Instance.GetMinigamePoints("Custodiss"));
 		Assert.Equal("bronce", VD_ProfileManager.Instance.GetMinigameTrophy("Custodiss"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ACustodissArmStrikeSmashesTheTargetUnderItsReachAndScoresIt()
+	{
+		StartWithMinigames(5);
+		OpenFromArcade("Custodiss");
+		Transform target = null;
+
+		// The target of round 1 walks under an arm's reach (x -120 or 120): that arm strikes.
+		Assert.True(StepUntil(delegate
+		{
+			foreach (VD_LogicBornCustodiss born in UnityEngine.Object.FindObjectsOfType(typeof(VD_LogicBornCustodiss)))
+				if (born.GetComponentInChildren<Renderer>().enabled) target = born.GetComponentInChildren<VD_PhysicsCharacter>().transform;
+			return target != null && Mathf.Abs(Mathf.Abs(target.position.x) - 120f) < 15f;
+		}, 900));
+		Program.PressKey(target.position.x < 0f ? KeyCode.A : KeyCode.D);
+
+		Assert.True(StepUntil(delegate { return VD_HudManager.Instance.HasHudElement("ButtonNextRound"); }, 300));
+		Assert.Equal("1", Text("KillsCounter"));
+		Assert.Equal("100%", Text("AccuracyCounter"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
