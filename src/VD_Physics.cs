@@ -1,6 +1,7 @@
 /*
  * Base of every physics object. The body is a box (quad) given relative to the transform: width by
- * height with its bottom centre on transform.position. VD_PhysicsManager keeps the enabled objects
+ * height with its bottom centre on transform.position (its centre with centeredQuad, for the bodies
+ * that their logic places by their centre). VD_PhysicsManager keeps the enabled objects
  * and steps them once a frame: UpdateBounceStuff, Move, CalculateCurrentTerrain and the other
  * Update...Stuff calls, then CheckCollisionsWithTerrain, then the collisions between objects
  * (AddCollisionWithObject, NotifyOverlaping for triggers), then UpdateControlVars and
@@ -27,6 +28,7 @@ public class VD_Physics : MonoBehaviour
 	public bool disableCollisionsFromFloor;
 	public bool disableAutoSleeping;
 	public bool spawnParticles = true;
+	public bool centeredQuad;
 	#endregion
 
 	#region Variables defined in script
@@ -64,7 +66,7 @@ public class VD_Physics : MonoBehaviour
 	{
 		physicsManager = VD_PhysicsManager.Instance;
 		gameWorldManager = VD_GameWorldManager.Instance;
-		quad = new VD_Quad(new Vector3(0f, height * 0.5f, 0f), width, height);
+		quad = new VD_Quad(new Vector3(0f, centeredQuad ? 0f : height * 0.5f, 0f), width, height);
 		collisionInfo = new VD_CollisionInfo();
 		lastPosition = transform.position;
 	}
@@ -73,7 +75,7 @@ public class VD_Physics : MonoBehaviour
 	{
 		physicsManager = VD_PhysicsManager.Instance;
 		gameWorldManager = VD_GameWorldManager.Instance;
-		quad.SetQuadParameters(new Vector3(0f, height * 0.5f, 0f), width, height);
+		quad.SetQuadParameters(new Vector3(0f, centeredQuad ? 0f : height * 0.5f, 0f), width, height);
 		Reset();
 		Enable();
 	}

@@ -409,20 +409,25 @@ public class HazardTests
 		VD_Piston piston = null;
 		Play(Level(delegate(TestLevel l)
 		{
+			// A piston of a scene: its body and kill trigger placed by their centre, its press stopped by a node on the floor.
 			GameObject go = At(l.Add("Piston", l.Add("Pistons").transform, typeof(VD_Piston), typeof(VD_Physics)), -180f, floorY + 80f);
 			go.GetComponent<VD_Physics>().width = 40f;
 			go.GetComponent<VD_Physics>().height = 40f;
+			go.GetComponent<VD_Physics>().centeredQuad = true;
 			VD_PhysicsTrigger trigger = Child(l, "KillTrigger", go.transform, typeof(VD_LogicTrigger)).GetComponent<VD_PhysicsTrigger>();
 			trigger.width = 40f;
 			trigger.height = 40f;
+			trigger.centeredQuad = true;
 			piston = go.GetComponent<VD_Piston>();
-			piston.distance = 80f;
+			piston.nodeStop = At(l.Add("NodeStop", typeof(VD_Node)), -180f, floorY).GetComponent<VD_Node>();
 			piston.pistonTime = 2f;
 			piston.killingPiston = true;
 		}));
 
 		Assert.False(IsDying());
 		Assert.True(StepUntil(delegate { return piston.GetCurrentState() == LogicState.PushDown; }, 120));
+		Assert.True(StepUntil(delegate { return piston.GetCurrentState() != LogicState.PushDown; }, 120));
+		Assert.Equal(floorY, piston.GetComponent<VD_Physics>().GetBottomCenterPosition().y, 1);
 		AssertDiesAndRespawns(Dying.Smashed);
 		Assert.Equal(floorY + 80f, piston.transform.position.y, 1);
 	}
@@ -584,29 +589,47 @@ public class HazardTests
 #endregion
 
 #region The void
+	/// <summary>A void level of four screens with the floor at the bottom of the screen, as a level has.</summary>
+	static void PlayVoidLevel(float respawnX)
+	{
+		TestLevel level = new TestLevel();
+		level.screens = 4;
+		level.cameraMode = CameraMode.CameraVoid;
+		level.Floor(6);
+		level.respawn = new Vector3(respawnX, TestLevel.TopOfRow(5), 0f);
+		level.changeLevelAt = new Vector3(TestLevel.ScreenWidth * 3f, TestLevel.TopOfRow(5), 0f);
+		Play(level);
+		Assert.Equal(CameraMode.CameraVoid, VD_GameCamera.Instance.GetCameraMode());
+	}
+
 	[Fact]
 	public void InAVoidLevelTheVoidChasesTheBornAndKillsItWhenItCatchesIt()
 	{
-		TestLevel level = new TestLevel();
-		level.screens = 3;
-		level.cameraMode = CameraMode.CameraVoid;
-		// The void keeps its kill trigger at the camera's height, and a physics quad reaches up from its transform
-		// (VD_Physics): the floor is at the middle of the screen, where the trigger reaches the Born.
-		level.Floor(40);
-		level.respawn = new Vector3(-180f, TestLevel.TopOfRow(39), 0f);
-		level.nextLevel = null;
-		Play(level);
-
-		Assert.Equal(CameraMode.CameraVoid, VD_GameCamera.Instance.GetCameraMode());
+		PlayVoidLevel(-180f);
 		VD_LogicVoidSprite voidSprite = (VD_LogicVoidSprite)UnityEngine.Object.FindObjectOfType(typeof(VD_LogicVoidSprite));
 		Assert.NotNull(voidSprite);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(VD_LogicVoidWall)));
 		// The camera starts at the centre of the first screen (x 0) and runs on with the void until it catches the Born.
 		Assert.True(StepUntil(IsDying, 300));
 		Assert.True(VD_GameCamera.Instance.transform.position.x > 20f);
 
 		AssertDiesAndRespawns(Dying.Normal);
 		Assert.True(VD_GameCamera.Instance.transform.position.x < 10f);
+	}
+
+	[Fact]
+	public void TheVoidWallStopsTheBornThatRunsAheadAtTheScreensRightEdge()
+	{
+		PlayVoidLevel(0f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(VD_LogicVoidWall)));
+		// How far the Born's right side gets past the screen's right edge while it runs right, faster than the camera.
+		float ahead = float.MinValue;
+		WalkUntil(true, delegate
+		{
+			ahead = Mathf.Max(ahead, Born().GetBornPhysics().GetCenterRightPosition().x - VD_GameCamera.Instance.transform.position.x - TestLevel.ScreenWidth * 0.5f);
+			return false;
+		}, 240);
+		Assert.False(IsDying());
+		Assert.InRange(ahead, -5f, 0.5f);
 	}
 #endregion
 }
