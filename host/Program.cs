@@ -585,6 +585,7 @@ public static class Program
 				break;
 			case "dialog":
 				if (EtceteraAndroid.alertButtons == null) output.WriteLine("no dialog is open");
+				else if (Array.IndexOf(EtceteraAndroid.alertButtons, rest) < 0) output.WriteLine("the dialog has no button " + rest + "; its buttons: " + string.Join(", ", EtceteraAndroid.alertButtons));
 				else EtceteraAndroid.PressAlertButton(rest);
 				break;
 			case "frames":

@@ -33,7 +33,8 @@ public class RateApp
 		if (!gameWorldManager.GetHasPromptedRateApplication())
 		{
 			gameWorldManager.SetHasPromptedRateApplication(true);
-			profileManager.SaveMetaProfileData();
+			profileManager.SaveMetaProfileData(0);
+			profileManager.SaveMetaProfileData(1);
 
 			EtceteraAndroid.askForReviewSetButtonTitles("Maybe later", "No, thanks", "Rate it");
 			EtceteraAndroid.askForReview(0, 0, 0, "Rate the game", "If you enjoy the game, would you like to rate it on Google Play?", false);

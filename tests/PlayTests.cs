@@ -273,6 +273,36 @@ public class PlayTests
 		Assert.Equal("Menu", Application.loadedLevelName);
 		Assert.Equal(GameState.MainMenu, State());
 	}
+
+	[Fact]
+	public void TheBackKeyPausesBacksOutOfThePauseSettingsAndResumes()
+	{
+		FloorLevel().Start();
+
+		Program.Run("key Escape");
+		Assert.Equal(GameState.PauseMainMenu, State());
+		Program.Run("touch HudPauseSettingsMenu");
+		Program.Run("key Escape");
+		Assert.Equal(GameState.PauseMainMenu, State());
+		Program.Run("key Escape");
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal(GameState.Playing, State());
+		Assert.False(VD_GameWorldManager.Instance.IsPaused());
+	}
+
+	[Fact]
+	public void GoingToTheBackgroundPausesTheLevel()
+	{
+		FloorLevel().Start();
+
+		Engine.Pause(true);
+		Engine.Pause(false);
+		Program.Settle();
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal(GameState.PauseMainMenu, State());
+	}
 	#endregion
 
 	#region Movement rules

@@ -283,5 +283,24 @@ public class SettingsTests
 		Assert.Equal("Language [net]", Text("SelectLanguageButton").text);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void TheLevelAfterTheBenchmarkLevelKeepsTheScreenSizeAndItsTouches()
+	{
+		TestLevel benchmark = new TestLevel();
+		benchmark.name = "World00-Level01";
+		benchmark.Floor(8);
+		benchmark.Start();
+		TestLevel next = new TestLevel();
+		next.Floor(8);
+		next.Register();
+		next.LoadFromGame();
+
+		Assert.Equal(1920, Screen.width);
+		Assert.Equal(1080, Screen.height);
+		Program.Run("touch HudPause");
+		Assert.Equal(GameState.PauseMainMenu, State());
+		Assert.Empty(Engine.Exceptions);
+	}
 	#endregion
 }

@@ -321,6 +321,19 @@ public class StoreTests
 		Assert.Equal(GameState.MainMenu, State());
 		Assert.DoesNotContain("review asked", printed.ToString());
 	}
+
+	[Fact]
+	public void AQuitFromTheMainMenuOfTheFirstStartKeepsTheRateMark()
+	{
+		string folder = HostGame.Start();
+		Program.Run("quit");
+		StringWriter printed = new StringWriter();
+		Program.output = printed;
+
+		Restart(folder, false);
+		Assert.Equal(GameState.MainMenu, State());
+		Assert.DoesNotContain("review asked", printed.ToString());
+	}
 #endregion
 
 #region Quit

@@ -313,8 +313,8 @@ namespace UnityEngine
 
 		internal static void ResetState()
 		{
-			screenWidth = 1280;
-			screenHeight = 720;
+			screenWidth = 1920;
+			screenHeight = 1080;
 			fullScreen = true;
 			dpi = 160f;
 			orientation = ScreenOrientation.LandscapeLeft;
@@ -351,8 +351,10 @@ namespace UnityEngine
 			}
 		}
 
+		// A size that is not positive is refused: the screen keeps its size.
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
+			if (width <= 0 || height <= 0) return;
 			screenWidth = width;
 			screenHeight = height;
 			fullScreen = fullscreen;

@@ -28,7 +28,7 @@
 //   Engine.QuitRequested / Engine.Quitting   set / raised by Application.Quit (after OnApplicationQuit and
 //                                 PlayerPrefs.Save); the host decides to stop.
 //   Engine.Pause(bool paused)     the app goes to / comes back from the background: OnApplicationPause and
-//                                 OnApplicationFocus(!paused) on every behaviour.
+//                                 OnApplicationFocus(!paused) on every awoken behaviour of the scene.
 //   Engine.Reset()                destroys everything (DontDestroyOnLoad objects and assets too), clears
 //                                 scenes, registered resources and resourceFallback, time (and frameTime),
 //                                 input, screen, quality level, GUI, keyboard, URLs, quit flag and Quitting
@@ -141,7 +141,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 			{
-				if (mb.destroyed || !mb.gameObject.activeInHierarchy) continue;
+				if (mb.destroyed || !mb.awoken || !mb.gameObject.activeInHierarchy) continue;
 				Messages.Call(mb, "OnApplicationPause", paused);
 				Messages.Call(mb, "OnApplicationFocus", !paused);
 			}

@@ -362,11 +362,7 @@ namespace UnityEngine
 				if (shared.Length == 0) sharedMaterial = new Material();
 				return Instance(0);
 			}
-			set
-			{
-				sharedMaterial = value;
-				instanced[0] = true;
-			}
+			set { sharedMaterial = value; }
 		}
 
 		public Material[] materials
