@@ -68,7 +68,7 @@ public class VD_Physics : MonoBehaviour
 	{
 		physicsManager = VD_PhysicsManager.Instance;
 		gameWorldManager = VD_GameWorldManager.Instance;
-		quad = new VD_Quad(new Vector3(0f, centeredQuad ? 0f : height * 0.5f, 0f), width, height);
+		quad = new VD_Quad(GetQuadCenter(), width, height);
 		collisionInfo = new VD_CollisionInfo();
 		lastPosition = transform.position;
 	}
@@ -78,9 +78,15 @@ public class VD_Physics : MonoBehaviour
 		isInitialized = true;
 		physicsManager = VD_PhysicsManager.Instance;
 		gameWorldManager = VD_GameWorldManager.Instance;
-		quad.SetQuadParameters(new Vector3(0f, centeredQuad ? 0f : height * 0.5f, 0f), width, height);
+		quad.SetQuadParameters(GetQuadCenter(), width, height);
 		Reset();
 		Enable();
+	}
+
+	// The box's centre relative to the transform: above the position, or on it with centeredQuad.
+	private Vector3 GetQuadCenter()
+	{
+		return new Vector3(0f, centeredQuad ? 0f : height * 0.5f, 0f);
 	}
 
 	public virtual void Reset()
