@@ -162,8 +162,7 @@ public class BackgroundMoving: VD_Logic {
     }
 
     /// <summary>
-    /// Parallax factor for the current z band, or 0 for any z outside the listed bands, including
-    /// 6.5 and above.
+    /// Parallax factor for the current z band, or 0 for any z outside the listed bands.
     /// </summary>
     private float GetModifier()
     {
@@ -200,7 +199,7 @@ public class BackgroundMoving: VD_Logic {
         {
             return 0.9f;
         }
-        else if (transform.position.z >= 5.5f && transform.position.z < 6.5f)
+        else if (transform.position.z >= 5.5f)
         {
             return 1f;
         }
