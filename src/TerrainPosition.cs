@@ -46,7 +46,11 @@ public struct TerrainPosition : System.IComparable {
 	
 	public override int GetHashCode ()
 	{
-		return base.GetHashCode ();
+		int hash = (x * 397) ^ y;
+		if (reader != null) {
+			hash = (hash * 397) ^ reader.GetTerrainId().GetHashCode();
+		}
+		return hash;
 	}
 	
 	public override bool Equals (object obj)
