@@ -200,7 +200,7 @@ public class TerrainTextureReader
                 arrayIndex = finalX + (finalY * currentWidth);
                 charedPoint = this.terrainChared[arrayIndex];
                 originalCharedPoint = this.terrainCharedOriginal[arrayIndex];
-                if (charedPoint != originalCharedPoint)
+                if (charedPoint != originalCharedPoint && (!removeOnlyOneColor || CharToTerrainColor(charedPoint) == colorToRemove))
                 {
                     numPixelsSet++;
                     this.terrainChared[arrayIndex] = originalCharedPoint;
@@ -433,7 +433,7 @@ public class TerrainTextureReader
         int finalColorX;
         int finalColorY;
         int relativeColorY;
-        Color[] blockColors = currentTerrainTexture.GetPixels(0, whereImY, currentWidth, blockSize);
+        Color[] blockColors = currentTerrainTexture.GetPixels(0, whereImY, currentWidth, Mathf.Min(blockSize, currentHeight - whereImY));
 
         for (finalColorY = whereImY; finalColorY < this.currentHeight && finalColorY < whereImY + blockSize; finalColorY++)
         {
