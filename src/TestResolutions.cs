@@ -14,10 +14,10 @@ public class TestResolutions : MonoBehaviour
 
 	void OnGUI () 
 	{
-		GUIStyle gS = GUI.skin.button;
+		GUIStyle gS = new GUIStyle(GUI.skin.button);
 		gS.fontSize = Mathf.RoundToInt(24.0f * ((float)Screen.width / 1920.0f));
 
-		GUIStyle gS1 = GUI.skin.button;
+		GUIStyle gS1 = new GUIStyle(GUI.skin.button);
 		gS1.fontSize = Mathf.RoundToInt(16.0f * ((float)Screen.width / 1920.0f));
 		
 		if( GUI.Button(new Rect((Screen.width * 0.525f), (Screen.height * 0.05f), (Screen.width * 0.075f), (Screen.height * 0.075f)), "-", gS ) ) 	

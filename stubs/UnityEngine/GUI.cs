@@ -11,6 +11,10 @@ namespace UnityEngine
 	public class GUIStyle
 	{
 		public int fontSize;
+
+		public GUIStyle() { }
+
+		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; }
 	}
 
 	public class GUISkin
