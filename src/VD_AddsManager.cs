@@ -47,10 +47,20 @@ public class VD_AddsManager : VD_Manager
 		if (gameWorldManager.isDemo)
 		{
 			// Listen to all impression-related events
+			AdMobAndroidManager.interstitialReceivedAdEvent -= interstitialReceivedAdEvent;
+			AdMobAndroidManager.interstitialDismissingScreenEvent -= interstitialDismissingScreenEvent;
+			AdMobAndroidManager.interstitialFailedToReceiveAdEvent -= interstitialFailedToReceiveAdEvent;
 			AdMobAndroidManager.interstitialReceivedAdEvent += interstitialReceivedAdEvent;
 			AdMobAndroidManager.interstitialDismissingScreenEvent += interstitialDismissingScreenEvent;
 			AdMobAndroidManager.interstitialFailedToReceiveAdEvent += interstitialFailedToReceiveAdEvent;
 		}
+	}
+
+	private void OnDestroy()
+	{
+		AdMobAndroidManager.interstitialReceivedAdEvent -= interstitialReceivedAdEvent;
+		AdMobAndroidManager.interstitialDismissingScreenEvent -= interstitialDismissingScreenEvent;
+		AdMobAndroidManager.interstitialFailedToReceiveAdEvent -= interstitialFailedToReceiveAdEvent;
 	}
 #endregion
 
