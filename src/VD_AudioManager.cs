@@ -85,7 +85,7 @@ public class VD_AudioManager : VD_Manager
         foreach(KeyValuePair<string, VD_AudioComponent> entry in Fx)
         {
             i++;
-            if (i == rnd)
+            if (i - 1 == rnd)
             {
                 entry.Value.Play();
             }
@@ -236,7 +236,7 @@ public class VD_AudioManager : VD_Manager
             songName += "HD";
         }
 
-		if(songName.CompareTo(string.Empty)==0)
+		if(oriSongName.CompareTo(string.Empty)==0)
 		{
             if (Song != null)
             {
@@ -304,7 +304,7 @@ public class VD_AudioManager : VD_Manager
         {
             currentSongName = songName;
             UnityEngine.Object.DontDestroyOnLoad(Song);
-            fadingOutSong = false;
+            FadeInSong();
         }
     }
 
