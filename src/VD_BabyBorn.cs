@@ -489,7 +489,7 @@ public class VD_BabyBorn : VD_LogicBorn
 			break;
 
 		default:			
-			Debug.Log("ERROR " + name + " State not recognized! " + currentState );	
+			Debug.Log("ERROR " + name + " State not recognized! " + newState );	
 			break;
 		}
 		
