@@ -661,7 +661,7 @@ public class VD_BrushManager : VD_Manager
 	{
 		addedRemovingQuads = true;
 
-		if(currentNumberOfRemovingPaintingsAddedThisFrame <= maxNumberOfRemovingPaintingsAddedPerFrame)
+		if(currentNumberOfRemovingPaintingsAddedThisFrame < maxNumberOfRemovingPaintingsAddedPerFrame)
 		{
 			terrainPainter.PaintRemovingQuad(color, false, position, colorBarTransform);
 			currentNumberOfRemovingPaintingsAddedThisFrame++;
@@ -770,9 +770,10 @@ public class VD_BrushManager : VD_Manager
 	{
 		string world = ParseStringAndGetNumber("World", levelName);
 		
-		if(world.CompareTo(string.Empty) != 0)
+		int worldNumber;
+		if(world.CompareTo(string.Empty) != 0 && Int32.TryParse(world, out worldNumber))
 		{
-			return Convert.ToInt32(world);
+			return worldNumber;
 		}
 		
 		return -1;
