@@ -81,10 +81,10 @@ public class VD_CutSceneCredits : VD_CutSceneStoryTelling {
             // second at speed 1.
             backgroundRenderers[i].material.mainTextureOffset = new Vector2(backgroundRenderers[i].material.mainTextureOffset.x,
                                                                     backgroundRenderers[i].material.mainTextureOffset.y - Time.deltaTime * moveBackgroundSpeed);
-            if (backgroundRenderers[i].material.mainTextureOffset.y >= 1)
+            if (backgroundRenderers[i].material.mainTextureOffset.y <= -1)
             {
                 backgroundRenderers[i].material.mainTextureOffset = new Vector2(backgroundRenderers[i].material.mainTextureOffset.x,
-                                                                    backgroundRenderers[i].material.mainTextureOffset.y - 1);
+                                                                    backgroundRenderers[i].material.mainTextureOffset.y + 1);
             }
         }
     }
