@@ -41,10 +41,10 @@ public class VD_CutSceneEndDemo : VD_CutSceneStoryTelling {
             // about 0.017 per frame.
             backgroundRenderers[i].material.mainTextureOffset = new Vector2(backgroundRenderers[i].material.mainTextureOffset.x,
                                                                     backgroundRenderers[i].material.mainTextureOffset.y - Time.deltaTime * moveBackgroundSpeed);
-            if (backgroundRenderers[i].material.mainTextureOffset.y >= 1)
+            if (backgroundRenderers[i].material.mainTextureOffset.y <= -1)
             {
                 backgroundRenderers[i].material.mainTextureOffset = new Vector2(backgroundRenderers[i].material.mainTextureOffset.x,
-                                                                    backgroundRenderers[i].material.mainTextureOffset.y - 1);
+                                                                    backgroundRenderers[i].material.mainTextureOffset.y + 1);
             }
         }
     }
