@@ -214,7 +214,7 @@ public class VD_CutSceneScreen : VD_Logic
 				ForceHide();
 			SetCurrentAlpha(currentAlpha);
 		}
-		else if(!isHiding && !hidden && currentAlpha != alphaWhenShow)
+		else if(!isHiding && !isHidingCompletely && !hidden && currentAlpha != alphaWhenShow)
 		{
 			// At the default showSpeed of 2.5, a fade from 0 to 1 takes 0.4 seconds, and then
 			// ForceShow clamps the value to alphaWhenShow.
