@@ -241,7 +241,8 @@ public class VD_GameCamera : VD_Manager
 
     public void Pause()
     {
-        timePaused = 0;
+        if (!isTransitioning)
+            timePaused = 0;
     }
 
     public void Unpause()
