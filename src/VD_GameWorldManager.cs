@@ -2317,7 +2317,7 @@ public class VD_GameWorldManager : VD_Manager {
 			}
 			return false;
 		}
-		return IsAudioHandler(go.transform.parent.gameObject);
+		return IsParticle(go.transform.parent.gameObject);
 	}
 	
 	bool IsAudioHandler(GameObject go) {
