@@ -226,9 +226,9 @@ public class VD_HudBackgroundTexture : VD_HudElementTextured{
 			
 			}
 			
-			// Hiding completes only on a frame that moved alpha and reached 0; the element is then
+			// Hiding completes once a fade-out has brought alpha to 0; the element is then
 			// marked hidden and disabled.
-			if(timeExceeded && currentAlpha.a == 0) {
+			if(isHiding && !hidden && currentAlpha.a == 0) {
 				hidden=true;
 	
 				renderer.enabled = false;
