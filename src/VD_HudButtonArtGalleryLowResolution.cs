@@ -141,7 +141,7 @@ public class VD_HudButtonArtGalleryLowResolution : VD_HudButton
 			if(!((VD_HudTextArtGallery) (mHudmanager.GetHudElement(imageHudElementString + "Image" + i.ToString())).GetComponent<VD_HudTextArtGallery>()).IsLocked())
 			{
 				foundFocusedElement = true;
-				return mCurrentSlot;
+				return i;
 			}
 			
 		}
