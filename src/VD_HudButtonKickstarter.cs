@@ -292,7 +292,7 @@ public class VD_HudButtonKickstarter : VD_HudElement
 		{
 			if(mURL != String.Empty && IsWebURL(mURL))
 			{
-				Application.OpenURL(mURL);
+				Application.OpenURL(mURL.Trim());
 			}
 		}
 	}
