@@ -691,7 +691,7 @@ public class VD_HudButtonLoadLevel : VD_HudButtonWithText
 							}
 						}
 
-                        meshFilter.sharedMesh = unclearedMesh;
+                        meshFilter.sharedMesh = normalMeshNormalMode;
                         if(meshFilter.sharedMesh)
                         {
                             meshDimensions	= CalculateMeshDimensions();
