@@ -40,6 +40,7 @@ public class VD_HudButtonResetLevelMinigame : VD_HudButton {
 		
 		base.Update();
 		if(hasBeenActivated && hudLoading.IsOpaque()) {
+			hasBeenActivated = false;
 			menuManager.SetGameStateBeforePause();
 			gameWorldManager.Unpause();
 			gameWorldManager.ResetAndReturnToLastCheckPoint(true);
