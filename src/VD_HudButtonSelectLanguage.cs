@@ -101,7 +101,10 @@ public class VD_HudButtonSelectLanguage : VD_HudButton
 		}
 		else if(isTouched == true)
 		{
-			meshFilter.sharedMesh = normalNotSelected;
+			if(isSelected)
+				meshFilter.sharedMesh = normalSelected;
+			else
+				meshFilter.sharedMesh = normalNotSelected;
 			
 			if(meshFilter.sharedMesh != null)
 			{
