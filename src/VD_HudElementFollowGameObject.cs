@@ -40,11 +40,11 @@ public class VD_HudElementFollowGameObject : VD_HudElement
         {
             case HudAlignment.TopLeft:
                 newRelativePosition.x = newRelativePosition.x - positionOffsetX - clickQuadOffsetLeft - transform.localScale.x * 0.5f;
-                newRelativePosition.y = newRelativePosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.x * 0.5f;
+                newRelativePosition.y = newRelativePosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.y * 0.5f;
                 break;
             case HudAlignment.TopRight:
                 newRelativePosition.x = newRelativePosition.x + positionOffsetX + clickQuadOffsetRight - hudManager.hudSize.x + transform.localScale.x * 0.5f;
-                newRelativePosition.y = newRelativePosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.x * 0.5f;
+                newRelativePosition.y = newRelativePosition.y + positionOffsetY + clickQuadOffsetTop - hudManager.hudSize.y + transform.localScale.y * 0.5f;
                 break;
             case HudAlignment.BottomLeft:
                 newRelativePosition.x = newRelativePosition.x - positionOffsetX - clickQuadOffsetLeft - transform.localScale.x * 0.5f;
@@ -52,7 +52,7 @@ public class VD_HudElementFollowGameObject : VD_HudElement
                 break;
             case HudAlignment.BottomRight:
                 newRelativePosition.x = newRelativePosition.x + positionOffsetX + clickQuadOffsetRight - hudManager.hudSize.x + transform.localScale.x * 0.5f;
-                newRelativePosition.y = newRelativePosition.y - positionOffsetY - clickQuadOffsetBottom - transform.localScale.x * 0.5f;
+                newRelativePosition.y = newRelativePosition.y - positionOffsetY - clickQuadOffsetBottom - transform.localScale.y * 0.5f;
                 break;
             case HudAlignment.Center:
                 newRelativePosition.x = newRelativePosition.x - hudManager.halfHudSize.x;
