@@ -188,7 +188,7 @@ public class VD_HudFocusPointDarkness : VD_HudElementTextured
 			else if(TorchEffect && !hidden && !isHiding)
 			{
 				float additionalScale = (Mathf.Sin(Time.time * 1.5f) + 1) * 0.2f + 1;
-				transform.localScale = minScale + (maxScale-minScale) * currentScale * additionalScale;
+				transform.localScale = minScale * additionalScale;
 			}
 
 			if (currentScale == 1.0f)
