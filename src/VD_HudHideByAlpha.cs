@@ -160,7 +160,10 @@ public class VD_HudHideByAlpha : VD_HudElementTextured
 				{
 					ForceHideCompletely();
 				}
-				SetCurrentAlpha(currentAlpha);
+				else
+				{
+					SetCurrentAlpha(currentAlpha);
+				}
 			}
 			else if (isHiding && !hidden  && currentAlpha != alphaWhenHidden)
 			{
