@@ -111,7 +111,7 @@ public class VD_HudLoading : VD_HudBackgroundTexture
 		if(loadingSprite != null)
 		{
 			bool fullyOpaque = IsOpaque() && showLoadingSpriteNextLoad;
-			if(fullyOpaque && currentLoadingBallAlpha < 1.0f)
+			if(fullyOpaque)
 			{
 				currentLoadingBallAlpha += Time.deltaTime * fadeInLoadingBallSpeed;
 				currentLoadingBallAlpha = Mathf.Clamp01(currentLoadingBallAlpha);
@@ -124,7 +124,7 @@ public class VD_HudLoading : VD_HudBackgroundTexture
 			}
 			else if (currentLoadingBallAlpha > 0.0f)
 			{
-				currentLoadingBallAlpha -= Time.deltaTime * fadeInLoadingBallSpeed;
+				currentLoadingBallAlpha -= Time.deltaTime * fadeOutLoadingBallSpeed;
 				currentLoadingBallAlpha = Mathf.Clamp01(currentLoadingBallAlpha);
 
 				Color ballColor = GetBallColor();
