@@ -681,8 +681,8 @@ public static class Program
 		Vector2 bordersSize = VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize();
 		Vector2 gameSize = VD_ConfigurationManager.GetInstance().GetGameSize();
 		float aspect = (float)UnityEngine.Screen.width / UnityEngine.Screen.height;
-		return new Vector2((hud.x + bordersSize.x - gameSize.x) * UnityEngine.Screen.width / (size * 2f * aspect),
-			(hud.y + bordersSize.y - gameSize.y) * UnityEngine.Screen.height / (size * 2f));
+		return new Vector2((hud.x + (bordersSize.x - gameSize.x) * 0.5f) * UnityEngine.Screen.width / (size * 2f * aspect),
+			(hud.y + (bordersSize.y - gameSize.y) * 0.5f) * UnityEngine.Screen.height / (size * 2f));
 	}
 #endregion
 }

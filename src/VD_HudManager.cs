@@ -191,7 +191,7 @@ public class VD_HudManager : VD_Manager
     {
         float aspectRatio = (float)Screen.width / (float)Screen.height;
         x *= this.GetHudCamera().orthographicSize * 2f * aspectRatio / (float)Screen.width;
-        x -= VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x - VD_ConfigurationManager.GetInstance().GetGameSize().x;
+        x -= (VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().x - VD_ConfigurationManager.GetInstance().GetGameSize().x) * 0.5f;
         if (x < 0f)
         {
             x = 0f;
@@ -206,7 +206,7 @@ public class VD_HudManager : VD_Manager
     public float ScreenToHudClickY(float y)
     {
         y *= this.GetHudCamera().orthographicSize * 2f / (float)Screen.height;
-        y -= VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y - VD_ConfigurationManager.GetInstance().GetGameSize().y;
+        y -= (VD_ConfigurationManager.GetInstance().GetGamePlusBordersSize().y - VD_ConfigurationManager.GetInstance().GetGameSize().y) * 0.5f;
         if (y < 0f)
         {
             y = 0f;
