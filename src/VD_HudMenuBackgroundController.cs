@@ -199,13 +199,13 @@ public class VD_HudMenuBackgroundController : VD_HudElement {
 
 	public override void Show ()
 	{
-		menuBackgroundToControl.SetVisible();
+		if(menuBackgroundToControl!=null) menuBackgroundToControl.SetVisible();
 		base.Show ();
 	}
 	
 	public override void Hide ()
 	{
-		menuBackgroundToControl.SetInvisible();
+		if(menuBackgroundToControl!=null) menuBackgroundToControl.SetInvisible();
 		base.Hide ();
 	}
 	
