@@ -87,9 +87,9 @@ public class VD_HudSlidingBarSFX : VD_HudSlidingBar
 		}
 		else
 		{
-            if (!musicBar.isElementActivated() && !voiceBar.isElementActivated() && voiceTest.GetVoice() != null)
+            if (!musicBar.isElementActivated() && !voiceBar.isElementActivated())
             {
-                audioManager.StopVoice(voiceTest.GetVoice().clipName, voiceTest.GetVoice().gameObject);
+                if (voiceTest.GetVoice() != null) audioManager.StopVoice(voiceTest.GetVoice().clipName, voiceTest.GetVoice().gameObject);
                 audioManager.StopFx("Born_Paint", this.gameObject);
 		        audioManager.StopFx("Born_Paint", this.gameObject.transform.GetChild(0).gameObject);
                 if (audioManager.IsSongPaused()) audioManager.PauseSong();
