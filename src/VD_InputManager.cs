@@ -342,8 +342,22 @@ public class VD_InputManager : VD_Manager
 	
 	private bool IsOverMaximumFingerDistance(int finger)
 	{
-		return touches[finger].hasTouch && lastTouches[finger].hasTouch 
-				&& Vector2.Distance( new Vector2(touches[finger].x, touches[finger].y), new Vector2(lastTouches[finger].x, lastTouches[finger].y)) > maxFingerMovementDistancePerFrame;
+		int current = FindTouchSlot(touches, finger);
+		int last = FindTouchSlot(lastTouches, finger);
+		return current >= 0 && last >= 0
+				&& Vector2.Distance( new Vector2(touches[current].x, touches[current].y), new Vector2(lastTouches[last].x, lastTouches[last].y)) > maxFingerMovementDistancePerFrame;
+	}
+
+	private int FindTouchSlot(VD_Touch[] list, int fingerId)
+	{
+		for (int i = 0; i < list.Length; i++)
+		{
+			if (list[i].hasTouch && list[i].fingerId == fingerId)
+			{
+				return i;
+			}
+		}
+		return -1;
 	}
 	
 	private void UpdateReservedFingerIds()
@@ -1182,10 +1196,10 @@ public class VD_InputManager : VD_Manager
 			
 			int fingerId = touchData.fingerId;
 			
-			touches[fingerId].hasTouch = true;
-            touches[fingerId].x = touchData.position.x;
-            touches[fingerId].y = touchData.position.y;
-			touches[fingerId].fingerId = fingerId;
+			touches[i].hasTouch = true;
+            touches[i].x = touchData.position.x;
+            touches[i].y = touchData.position.y;
+			touches[i].fingerId = fingerId;
         }
 	}
 
