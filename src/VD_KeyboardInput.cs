@@ -103,7 +103,7 @@ public class VD_KeyboardInput
         keyboardInput = newKeyboardInput;
         CheckMaxNumberOfCharacters();
 
-        isActive = FinishedReadingInput();
+        isActive = !FinishedReadingInput();
     }
 
     public void CheckMaxNumberOfCharacters ()
