@@ -51,7 +51,7 @@ public class VD_LogicBackgorundManager  {
                 VD_Quad quadToTestOverlapAgainst = levelBackgorunds[i].screen.quadWithAddedSides;
                 if (levelBackgorunds[i].screen.relativeWidth > 1.0f)
                 {
-                    quadToTestOverlapAgainst = levelBackgorunds[i].screen.quadWithAddedSides;
+                    quadToTestOverlapAgainst = levelBackgorunds[i].screen.quad;
                 }
                 
                 physicsManager.RemovePaintingsInsideQuad(RemovePaintingsMode.GraphicsAndPhysics,quadToTestOverlapAgainst, true, true, -1.0f, levelBackgorunds[i], false, true, levelBackgorunds[i].color);
