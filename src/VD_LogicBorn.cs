@@ -2547,11 +2547,13 @@ public class VD_LogicBorn : VD_Logic
 				
 				if (doTeleportAppear)
 				{
+					physicsComponent.ChangeColliderHeight(physicsHeightWhenNotSticked, Direction.Roof, true);
 					return LogicState.TeleportAppearStart;
 				}
 				
 				if (doTeleportDisappear)
 				{
+					physicsComponent.ChangeColliderHeight(physicsHeightWhenNotSticked, Direction.Roof, true);
 					return LogicState.TeleportDisappear;
 				}
 				
@@ -2715,6 +2717,7 @@ public class VD_LogicBorn : VD_Logic
 		{
 			jumpButtonPressed = true;
 			hasTriedToJump = true;
+			currentTimeToPressJumpBeforeLand = 0.0f;
 			
 			// This is only for debugging
 			if (gameWorldManager.IsGodModeActivated())
@@ -3074,7 +3077,7 @@ public class VD_LogicBorn : VD_Logic
 				break;
 			
 			default:
-				Debug.Log ("ERROR " + name + " State not recognized! " + currentState);
+				Debug.Log ("ERROR " + name + " State not recognized! " + newState);
 			break;
 		}
 		
