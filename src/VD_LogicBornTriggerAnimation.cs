@@ -46,8 +46,8 @@ public class VD_LogicBornTriggerAnimation : VD_LogicBornTrigger {
 		for(int i = 0; i < packeds.Count; i++) {
 			if (!activatedOneTime) {
 				packeds[i].animation.Play(animationToPlay);
-				activatedOneTime = true;
-				if (gameWorldManager.PlayFx(soundToPlay, GetFxGameObject(), ignorePositionForPlayingSound) && doRumble) {
+				activatedOneTime = (i == packeds.Count - 1);
+				if (i == 0 && gameWorldManager.PlayFx(soundToPlay, GetFxGameObject(), ignorePositionForPlayingSound) && doRumble) {
 					if (!longRocks) {
 						gameWorldManager.ActivateRamble(RambleType.Fire, true, true, 0);
 						gameWorldManager.ActivateRamble(RambleType.Rocks, true, true, timeToRumbleDelay);
