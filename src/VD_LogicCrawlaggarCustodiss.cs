@@ -116,6 +116,10 @@ public class VD_LogicCrawlaggarCustodiss : VD_LogicWithGraphicsDisplacementContr
 				{
 					return LogicState.JumpStart;
 				}
+				if(sprite.IsAnimationDone())
+				{
+					return LogicState.Walk;
+				}
 				break;
 			case LogicState.Walk:
 				if(isDead)
