@@ -56,7 +56,7 @@ public class VD_LogicCustodissArmCustodiss : VD_Logic
 	
 	public void Attack()
 	{
-		if (currentState != LogicState.AttackStart || currentState != LogicState.AttackEnd)
+		if (currentState != LogicState.AttackStart && currentState != LogicState.AttackEnd)
 		{
 			isAttacking = true;
 		}
