@@ -21,7 +21,7 @@ public class VD_LogicCustodissEyeCustodiss : VD_Logic
     {
 		base.Initialize();
 		
-		center = transform.position;
+		center = new Vector3(transform.position.x, transform.position.y, zPosition);
 
 		maxEyeMovementDistanceY = maxEyeMovementDistanceX * (elipseY / elipseX);
 		
