@@ -57,7 +57,7 @@ public class VD_LogicIntroCrawlaggar : VD_Logic
     {
         if (mDisappear)
         {
-            if (transform.position.x < -270)
+            if (transform.position.x < -270 && currentState != LogicState.Die)
             {
                 return LogicState.Die;
             }
