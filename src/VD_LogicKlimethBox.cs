@@ -30,6 +30,7 @@ public class VD_LogicKlimethBox : VD_LogicWithGraphicsDisplacementController
 	/// descent is skipped because gravity is already on.
 	/// </summary>
 	private bool forceFall;
+	private int mPaintRun;
 
 	public override void Initialize ()
 	{
@@ -217,6 +218,7 @@ public class VD_LogicKlimethBox : VD_LogicWithGraphicsDisplacementController
 	{
 		StopCoroutine("StartPhysics");
 		StopCoroutine("PaintCoroutine");
+		mPaintRun++;
 	}
 
 	public Renderer GetRenderer()
@@ -283,11 +285,12 @@ public class VD_LogicKlimethBox : VD_LogicWithGraphicsDisplacementController
 		else
 		{
 			int lContador = 0;
+			int lRun = mPaintRun;
 			// Grows five rays by one unit per pass: straight down, right, left and both downward
 			// diagonals, for 20 passes. Pass 5, for example, paints at (0,-5), (5,0), (-5,0),
 			// (5,-5) and (-5,-5) from the origin. Each pass waits at least one frame, so the
 			// splash spreads over about 20 frames.
-			while (lContador<20){
+			while (lContador<20 && lRun == mPaintRun){
 				physicsManager.PaintPoint(aPosition-new Vector3(0, lContador, 0), aColor, true);
 				physicsManager.PaintPoint(aPosition+new Vector3(lContador, 0, 0), aColor, true);
 				physicsManager.PaintPoint(aPosition-new Vector3(lContador, 0, 0), aColor, true);
