@@ -170,7 +170,6 @@ public class VD_LogicPlayerCrawlaggar : VD_LogicWithGraphicsDisplacementControll
                 minigameController.FinishMinigame();
                 gameWorldManager.PlayFx("Crawlaggar_dies", GetFxGameObject());
                 sprite.SetAnimation("DieMorphed", true);
-                minigameController.FinishMinigame();
                 physicsComponent.Disable();
                 break;
             default:
