@@ -149,7 +149,9 @@ public class VD_LogicTutorialColor : VD_Logic
 		
 		hudManager.RemoveHudElement("WiiUPad");
 		
+		bool arrowsAdded = arrowsWereAddedBeforePause;
 		RemoveArrows();
+		arrowsWereAddedBeforePause = arrowsAdded;
 	}
 	
 	protected override LogicState UpdateState()
@@ -499,6 +501,8 @@ public class VD_LogicTutorialColor : VD_Logic
 				currentElapsedTime = 0.0f;
 				if(!skipSecond)
 				{
+					hudColor.DisableAutoScaling();
+					
 					hudFocusDarkness.Hide();
 					hudFocusLightSpark.ForceHide();
 					tutorialArrows.ForceHide();
