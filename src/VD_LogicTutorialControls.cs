@@ -113,7 +113,7 @@ public class VD_LogicTutorialControls : VD_LogicBornTrigger
 				}
 			break;
 			case HudMode.Accelerometer:
-				if(!hasBeenActivated && !hasBeenDisactivated)
+				if(!isEnabled || (!hasBeenActivated && !hasBeenDisactivated))
 				{
 					if(boxStatic != null)
 					{
@@ -225,6 +225,7 @@ public class VD_LogicTutorialControls : VD_LogicBornTrigger
 	{
 		if(isEnabled)
 		{
+			isEnabled = false;
 			SetupTutorial();
 		}
 		isEnabled = false;
