@@ -230,7 +230,7 @@ public class VD_LogicVoidSprite : VD_Logic
 	
 	public void SetVoidScreenCenter()
 	{
-		this.currentVoidMoveScreenCenter = CalculateCurrentVoidScreenCenter();
+		this.currentVoidMoveScreenCenter = Mathf.Min(CalculateCurrentVoidScreenCenter(), VD_ScreenManager.Instance.screenCentersSortedByX.Count - 1);
 	}
 	
 	private int CalculateCurrentVoidScreenCenter()
