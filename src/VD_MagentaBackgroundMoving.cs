@@ -196,7 +196,7 @@ public class VD_MagentaBackgroundMoving : VD_Logic
         {
             currentOffset1 = new Vector2(currentOffset1.x - 1f, currentOffset1.y);
         }
-        else if (currentOffset1.x < 1f)
+        else if (currentOffset1.x < 0f)
         {
             currentOffset1 = new Vector2(currentOffset1.x + 1f, currentOffset1.y);
         }
@@ -204,7 +204,7 @@ public class VD_MagentaBackgroundMoving : VD_Logic
         {
             currentOffset1 = new Vector2(currentOffset1.x, currentOffset1.y - 1f);
         }
-        else if (currentOffset1.y < 1f)
+        else if (currentOffset1.y < 0f)
         {
             currentOffset1 = new Vector2(currentOffset1.x, currentOffset1.y + 1f);
         }
@@ -217,7 +217,7 @@ public class VD_MagentaBackgroundMoving : VD_Logic
         {
             currentOffset2 = new Vector2(currentOffset2.x - 1f, currentOffset2.y);
         }
-        else if (currentOffset2.x < 1f)
+        else if (currentOffset2.x < 0f)
         {
             currentOffset2 = new Vector2(currentOffset2.x + 1f, currentOffset2.y);
         }
@@ -225,7 +225,7 @@ public class VD_MagentaBackgroundMoving : VD_Logic
         {
             currentOffset2 = new Vector2(currentOffset2.x, currentOffset2.y - 1f);
         }
-        else if (currentOffset2.y < 1f)
+        else if (currentOffset2.y < 0f)
         {
             currentOffset2 = new Vector2(currentOffset2.x, currentOffset2.y + 1f);
         }
@@ -247,7 +247,7 @@ public class VD_MagentaBackgroundMoving : VD_Logic
                 if (currentTime < cyclicFadeInTimePerc*currentSparkTime)
                 {
                     float x = Mathf.Abs(cyclicFadeInTimePerc*currentSparkTime - currentTime)/
-                              cyclicFadeInTimePerc*currentSparkTime;
+                              (cyclicFadeInTimePerc*currentSparkTime);
                     addColorPerc = x*cyclicSparkAmount + Random.value*randomSparkAmount;
                 }
                 else
