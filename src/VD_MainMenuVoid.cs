@@ -26,7 +26,7 @@ public class VD_MainMenuVoid : VD_Logic {
 
 	public override void Reset() {
 		base.Reset();
-		this.currentScale = 1f;
+		this.currentScale = this.normalScale;
 		this.goingInsideVoid = false;
 		this.goingOutsideVoid = false;
 	}
