@@ -206,7 +206,7 @@ public class VD_MenuBackground : VD_Logic {
                     if(this.renderer != null) {
                         if(this.GetUsedMaterial() != null) {
                             Color color = this.GetUsedMaterial().GetColor(this.colorToSet);
-                            this.GetUsedMaterial().SetColor(this.colorToSet, new Color(color.r, color.g, color.b, this.currentAlphaPerc * (1f - this.challengeModeButton.GetCurrentChallengeModeAlpha() * this.maxAlpha)));
+                            this.GetUsedMaterial().SetColor(this.colorToSet, new Color(color.r, color.g, color.b, this.currentAlphaPerc * (1f - this.challengeModeButton.GetCurrentChallengeModeAlpha()) * this.maxAlpha));
                         }
                     }
                 }
