@@ -180,7 +180,7 @@ public class VD_MenuBackgroundMagenta : VD_MenuBackground {
         {
             currentOffset1 = new Vector2(currentOffset1.x - 1.0f, currentOffset1.y);
         }
-        else if (currentOffset1.x < 1.0f)
+        else if (currentOffset1.x < 0.0f)
         {
             currentOffset1 = new Vector2(currentOffset1.x + 1.0f, currentOffset1.y);
         }
@@ -189,7 +189,7 @@ public class VD_MenuBackgroundMagenta : VD_MenuBackground {
         {
             currentOffset1 = new Vector2(currentOffset1.x, currentOffset1.y - 1.0f);
         }
-        else if (currentOffset1.y < 1.0f)
+        else if (currentOffset1.y < 0.0f)
         {
             currentOffset1 = new Vector2(currentOffset1.x, currentOffset1.y + 1.0f);
         }
@@ -201,7 +201,7 @@ public class VD_MenuBackgroundMagenta : VD_MenuBackground {
         {
             currentOffset2 = new Vector2(currentOffset2.x - 1.0f, currentOffset2.y);
         }
-        else if (currentOffset2.x < 1.0f)
+        else if (currentOffset2.x < 0.0f)
         {
             currentOffset2 = new Vector2(currentOffset2.x + 1.0f, currentOffset2.y);
         }
@@ -210,7 +210,7 @@ public class VD_MenuBackgroundMagenta : VD_MenuBackground {
         {
             currentOffset2 = new Vector2(currentOffset2.x, currentOffset2.y - 1.0f);
         }
-        else if (currentOffset2.y < 1.0f)
+        else if (currentOffset2.y < 0.0f)
         {
             currentOffset2 = new Vector2(currentOffset2.x, currentOffset2.y + 1.0f);
         }
@@ -231,7 +231,7 @@ public class VD_MenuBackgroundMagenta : VD_MenuBackground {
 
                 if (currentTime < cyclicFadeInTimePerc * currentSparkTime)
                 {
-                    float pctBrightFadeIn = Mathf.Abs(cyclicFadeInTimePerc * currentSparkTime - currentTime) / cyclicFadeInTimePerc * currentSparkTime;
+                    float pctBrightFadeIn = Mathf.Abs(cyclicFadeInTimePerc * currentSparkTime - currentTime) / (cyclicFadeInTimePerc * currentSparkTime);
                     newBrightness = (pctBrightFadeIn * cyclicSparkAmount) + (Random.value * randomSparkAmount);
                 }
                 else
