@@ -117,6 +117,8 @@ public class VD_MiniGameController : VD_Manager
 		HideTrophy();
 
 		StopCoroutine("TrophyAnimation");
+		StopCoroutine("MakeFlash");
+		StopCoroutine("MakeMedalFlash");
 		
 		mPuntuation = 0;
 		mMultiplicadorPuntos = 1;
