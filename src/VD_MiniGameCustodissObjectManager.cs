@@ -273,11 +273,11 @@ public class VD_MiniGameCustodissObjectManager : VD_Logic
 		// The short wait lets the creature leave the ground first. Polling IsGrounded straight
 		// away would end the jump at once.
 		yield return new WaitForSeconds(0.1f);
-		if(mObjectList[aIndex].mObject)
+		if(aIndex < mObjectList.Count && mObjectList[aIndex].mObject)
 		{
 			// Polls once per frame until the tracked creature is grounded or ResetRound empties
 			// the list.
-			while(mObjectList.Count!=0 && !mObjectList[aIndex].mPhysics.IsGrounded())
+			while(aIndex < mObjectList.Count && !mObjectList[aIndex].mPhysics.IsGrounded())
 			{
 				yield return null;
 			}
