@@ -102,7 +102,7 @@ public class VD_PhysicsTriggerCustodiss : VD_PhysicsSolidMovable
 		for(int i=0; i<stillInsideTrigger.Count; i++)
 		{
 			insideTriggerObjects[i].SendMessage("PhysicsTriggerExit", this, SendMessageOptions.DontRequireReceiver);
-			SendMessage("PhysicsTriggerExit", insideTriggerObjects[i], SendMessageOptions.DontRequireReceiver);
+			transform.parent.gameObject.SendMessage("PhysicsTriggerExit", insideTriggerObjects[i], SendMessageOptions.DontRequireReceiver);
 		}
 		insideTriggerObjects.Clear();
 		stillInsideTrigger.Clear();
