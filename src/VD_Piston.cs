@@ -55,12 +55,12 @@ public class VD_Piston : VD_Logic
 			dust1 = transform.parent.FindChild("Dust1").GetComponent<VD_GraphicsSprite>();
 			d1 = (transform.parent.FindChild("Dust1")).transform.position;
 			
-			if(!horizontal)
+			if(nodeStop != null && !horizontal)
 			{
 				d1 = new Vector3(d1.x, nodeStop.transform.position.y+18, d1.z);
 				transform.parent.FindChild("Dust1").transform.position = d1;
 			}
-			else
+			else if(nodeStop != null)
 			{
 				d1 = new Vector3(nodeStop.transform.position.x+18, d1.y, d1.z);
 				transform.parent.FindChild("Dust1").transform.position = d1;
@@ -72,12 +72,12 @@ public class VD_Piston : VD_Logic
 			dust2 = transform.parent.FindChild("Dust2").GetComponent<VD_GraphicsSprite>();
 			d2 = (transform.parent.FindChild("Dust2")).transform.position;
 			
-			if(!horizontal)
+			if(nodeStop != null && !horizontal)
 			{
 				d2 = new Vector3(d2.x, nodeStop.transform.position.y+18, d2.z);
 				transform.parent.FindChild("Dust2").transform.position = d2;
 			}
-			else
+			else if(nodeStop != null)
 			{
 				d2 = new Vector3(nodeStop.transform.position.x+18, d2.y, d2.z);
 				transform.parent.FindChild("Dust2").transform.position = d2;
