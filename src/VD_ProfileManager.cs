@@ -102,6 +102,7 @@ public class VD_ProfileManager : VD_Manager
             {
                 int profileSlot = FindEmptySlotOrReturnFirstSlot();
                 profiles[profileSlot].Reset(brushManager.defaultBrushColor, HasSeenInternetLanguage());
+                selectedProfile = profileSlot;
             }
         }
         SetSelectedProfile(selectedProfile, false);
@@ -632,6 +633,8 @@ public class VD_ProfileManager : VD_Manager
             reader.XmlResolver = null;
 
             profiles[profileSlot].Reset(brushManager.defaultBrushColor, HasSeenInternetLanguage());
+            try
+            {
             while (reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element && reader.Name.CompareTo("name") == 0)
@@ -1050,6 +1053,10 @@ public class VD_ProfileManager : VD_Manager
                     }
                 }
             }
+            }
+            catch (FormatException) { corruptedFile = true; }
+            catch (OverflowException) { corruptedFile = true; }
+            catch (ArgumentException) { corruptedFile = true; }
             reader.Close();
             CheckColorEventsClearedLevelsAndGetColors(profileSlot);
         }
@@ -1368,14 +1375,20 @@ public class VD_ProfileManager : VD_Manager
             if (!IsMemoryFull())
             {
                 XmlTextWriter writer = new XmlTextWriter(GetProfileFile(profileSlot, fileCopyNumber), new System.Text.UTF8Encoding());
-                writer.Formatting = Formatting.Indented;
-                writer.WriteStartDocument();
-                writer.WriteStartElement("profile");
-                profiles[profileSlot].SaveProfileStuff(writer, gameWorldManager);
-                writer.WriteEndElement();
-                writer.WriteWhitespace("\n");
-                writer.WriteEndDocument();
-                writer.Close();
+                try
+                {
+                    writer.Formatting = Formatting.Indented;
+                    writer.WriteStartDocument();
+                    writer.WriteStartElement("profile");
+                    profiles[profileSlot].SaveProfileStuff(writer, gameWorldManager);
+                    writer.WriteEndElement();
+                    writer.WriteWhitespace("\n");
+                    writer.WriteEndDocument();
+                }
+                finally
+                {
+                    writer.Close();
+                }
                 if (this.EncryptData)
                 {
                     EncryptXML(GetProfileFile(profileSlot, fileCopyNumber));
@@ -1409,9 +1422,9 @@ public class VD_ProfileManager : VD_Manager
             doFlushQuota = true;
 
         }
-        catch (IOException)
+        catch (IOException exIO)
         {
-            DeleteProfile(profileSlot);
+            Debug.Log("ERROR Archivo : " + profileSlot + " - " + exIO.ToString());
         }
     }
 
@@ -1537,6 +1550,8 @@ public class VD_ProfileManager : VD_Manager
             }
             reader.XmlResolver = null;
 
+            try
+            {
             while (reader.Read())
             {
                 if (reader.NodeType == XmlNodeType.Element)
@@ -1626,6 +1641,10 @@ public class VD_ProfileManager : VD_Manager
                     }
                 }
             }
+            }
+            catch (FormatException) { corruptedFile = true; }
+            catch (OverflowException) { corruptedFile = true; }
+            catch (ArgumentException) { corruptedFile = true; }
             reader.Close();
             corruptedFile = (corruptedFile || !(selectedProfileSet && defaultLanguageSet && hasPromptedRateApplicationSet && unlockedInternetLanguageSet && unlockedOldSongsSet && hasSelectedDefaultLanguageSet));
         }
