@@ -63,7 +63,9 @@ public class VD_Profiler : VD_Manager {
                 profiledNumberCalls[id] = 1;
             }
             if (profileMaxDeltaTime) {
-                lastFramesMaxDeltaTime[id] = profiledTimeEnd[id] - profiledTimeStart[id];
+                float previous;
+                lastFramesMaxDeltaTime.TryGetValue(id, out previous);
+                lastFramesMaxDeltaTime[id] = previous + (profiledTimeEnd[id] - profiledTimeStart[id]);
             }
         }
     }
