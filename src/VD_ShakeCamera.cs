@@ -48,6 +48,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent
 			    else
 			    {
 				    StopCoroutine("ShakeDaCam");
+				    gameCamera.transform.position = mOriginalCameraPosition;
 				    StartCoroutine("ShakeDaCam");
 			    }
 		    }
@@ -62,6 +63,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent
 		    else
 		    {
 			    StopCoroutine("ShakeDaCam");
+			    gameCamera.transform.position = mOriginalCameraPosition;
 			    StartCoroutine("ShakeDaCam");
 		    }
 	    }
@@ -90,7 +92,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent
             float newX;
             if (mShakeCiclesX != 0 && mShakeIntensityX != 0)
             {
-                newX = gameCamera.transform.position.x + Mathf.Sin((2*(lTime/mDurationSeconds)-1)*mShakeCiclesX) * ((mShakeIntensityX*(mShakeCiclesX-currentCicleX))/mShakeCiclesX);
+                newX = mOriginalCameraPosition.x + Mathf.Sin((2*(lTime/mDurationSeconds)-1)*mShakeCiclesX) * ((mShakeIntensityX*(mShakeCiclesX-currentCicleX))/mShakeCiclesX);
                 
                 
                 if(lTimeCicleX > mDurationSeconds/mShakeCiclesX)
@@ -107,7 +109,7 @@ public class VD_ShakeCamera : VD_GraphicsComponent
             float newY;
             if (mShakeCiclesY != 0 && mShakeIntensityY != 0)
             {
-                newY = gameCamera.transform.position.y + Mathf.Sin((2*(lTime/mDurationSeconds)-1)*mShakeCiclesY) * ((mShakeIntensityY*(mShakeCiclesY-currentCicleY))/mShakeCiclesY);
+                newY = mOriginalCameraPosition.y + Mathf.Sin((2*(lTime/mDurationSeconds)-1)*mShakeCiclesY) * ((mShakeIntensityY*(mShakeCiclesY-currentCicleY))/mShakeCiclesY);
                 
                 if(lTimeCicleY > mDurationSeconds/mShakeCiclesY)
                 {
