@@ -21,6 +21,7 @@ public class VD_StoryTellingTextDisplay : VD_Logic
 	protected VD_Text text;
 	protected string textToWrite;
 	private TextMesh textMesh;
+	private Material fontMaterialInstance;
 	private int nextLetter;
 	private float timeToNextLetter;
 	
@@ -134,7 +135,7 @@ public class VD_StoryTellingTextDisplay : VD_Logic
 				}
 				else
 				{
-					last++;
+					last = textToWrite[i] == '\n' ? 0 : last + 1;
 				}
 			}
 			else
@@ -249,7 +250,12 @@ public class VD_StoryTellingTextDisplay : VD_Logic
 	protected void ChangeToCurrentLanguageFont()
 	{
 		this.textMesh.font = textManager.GetSelectedLanguageFont();
+		if(fontMaterialInstance != null)
+		{
+			Destroy(fontMaterialInstance);
+		}
 		textMesh.renderer.material = textMesh.font.material;
+		fontMaterialInstance = textMesh.renderer.material;
 		this.textMesh.characterSize = textManager.GetSelectedLanguageSizeFactor();
 		
 		switch(color)
@@ -329,5 +335,6 @@ public class VD_StoryTellingTextDisplay : VD_Logic
 	{
 		isHiding = true;
 		currentA = 0;
+		UpdateAlpha();
 	}
 }
