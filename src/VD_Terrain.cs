@@ -1021,7 +1021,7 @@ public partial class VD_Terrain : MonoBehaviour {
 			if (direction == Direction.Left) {
 				i = 0;
 				while (i < physicsManager.nearAnglesUsedToDetectSliding) {
-					terrainAngle = GetTerrainAngleTopSearchingForBlack(x + (physicsManager.nearAnglesUsedToDetectSliding / 2), y);
+					terrainAngle = GetTerrainAngleTopSearchingForBlack(x + (physicsManager.nearAnglesUsedToDetectSliding / 2) - i, y);
 					
 					if (terrainAngle > -physicsManager.maxTerrainAngle) {
 						return false;
@@ -1033,7 +1033,7 @@ public partial class VD_Terrain : MonoBehaviour {
 			else if (direction == Direction.Right) {
 				i = 0;
 				while (i < physicsManager.nearAnglesUsedToDetectSliding) {
-					terrainAngle = GetTerrainAngleTopSearchingForBlack(x - (physicsManager.nearAnglesUsedToDetectSliding / 2), y);
+					terrainAngle = GetTerrainAngleTopSearchingForBlack(x - (physicsManager.nearAnglesUsedToDetectSliding / 2) + i, y);
 					
 					if (terrainAngle < physicsManager.maxTerrainAngle) {
 						return false;
@@ -1256,10 +1256,11 @@ public partial class VD_Terrain : MonoBehaviour {
 					lastPaintableY = y;
 			}
 			
+			bool samePosition = lastX == x && lastY == y;
 			lastX = x;
 			lastY= y;
 			
-			return hasTouchedPaintableZone || (hasTouchedPaintableZoneLastTimePaintedThisTerrain && lastX == x && lastY == y);
+			return hasTouchedPaintableZone || (hasTouchedPaintableZoneLastTimePaintedThisTerrain && samePosition);
 	}
 	
 	
