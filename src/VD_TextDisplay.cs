@@ -106,6 +106,8 @@ public class VD_TextDisplay : VD_Logic {
     /// </summary>
     private bool hasVoiceBeenPlayedBeforeCheckpoint;
 
+    private Material fontMaterialInstance;
+
     public override void Initialize()
     {
         // The managers are found by type, so each must exist in the scene when Initialize runs.
@@ -406,7 +408,12 @@ public class VD_TextDisplay : VD_Logic {
     {
         // Uses the font's own material; VD_TextDisplayWithEffects replaces this with a custom
         // material.
+        if (fontMaterialInstance != null)
+        {
+            Destroy(fontMaterialInstance);
+        }
         textMesh.renderer.material = textMesh.font.material;
+        fontMaterialInstance = textMesh.renderer.material;
     }
 
     protected virtual void ChangeToCurrentLanguageFont()
@@ -461,13 +468,13 @@ public class VD_TextDisplay : VD_Logic {
                 }
                 else
                 {
-                    actualChar++;
+                    actualChar = textToWrite[i] == '\n' ? 0 : actualChar + 1;
                     i++;
                 }
             }
             else
             {
-                actualChar++;
+                actualChar = textToWrite[i] == '\n' ? 0 : actualChar + 1;
                 i++;
             }
         }
@@ -527,15 +534,16 @@ public class VD_TextDisplay : VD_Logic {
             if (!hasStartedPlayingVoice)
             {
                 PlayTextVoice();
-                hasPlayedVoice = true;
                 hasStartedPlayingVoice = true;
             }
             else
             {
-                // In this branch, the voice counts as played only once the audio manager reports
-                // it neither playing nor queued.
-                hasPlayedVoice = !audioManager.IsVoicePlaying(text.GetVoice().clipName, text.GetVoice().gameObject)
-                        && !audioManager.IsVoiceInQueue(text.GetVoice().clipName, text.GetVoice().gameObject);
+                // In this branch, the voice counts as played once the audio manager reports it
+                // playing or queued; otherwise it is requested again on the next frame.
+                VD_AudioComponent voice = text != null ? text.GetVoice() : null;
+                hasPlayedVoice = voice == null || audioManager.IsVoicePlaying(voice.clipName, voice.gameObject)
+                        || audioManager.IsVoiceInQueue(voice.clipName, voice.gameObject);
+                hasStartedPlayingVoice = hasPlayedVoice;
             }
 
         }
