@@ -47,6 +47,7 @@ public class VD_TextDisplayWithEffects : VD_TextDisplay {
     private Vector3 initialScale;
     private Vector3 initialPosition;
     private Vector2 meshDimensions;
+    private Material textMaterialInstance;
 
     public override void Initialize()
     {
@@ -65,8 +66,13 @@ public class VD_TextDisplayWithEffects : VD_TextDisplay {
 
     protected override void UpdateFontMaterial()
     {
+        if (textMaterialInstance != null)
+        {
+            Destroy(textMaterialInstance);
+        }
         textMesh.renderer.material = textMaterial;
-        textMesh.renderer.material.SetTexture("_MainTex", textManager.GetSelectedLanguageFontTexture());
+        textMaterialInstance = textMesh.renderer.material;
+        textMaterialInstance.SetTexture("_MainTex", textManager.GetSelectedLanguageFontTexture());
     }
 
     public override void Reset()
