@@ -355,14 +355,18 @@ public class VD_TutorialParticles : VD_Logic
     }
 
     /// <summary>
-    /// Arrival is judged on x alone: true once the emitter has passed the node's x in the direction
-    /// of travel. E.g. moving right toward x = 10, a position of 10.2 counts.
+    /// Arrival is judged on x: true once the emitter has passed the node's x in the direction
+    /// of travel, or its y when the travel has no x part. E.g. moving right toward x = 10, a position of 10.2 counts.
     /// </summary>
     private bool ReachedNode(Vector3 part, Vector3 node, Vector3 dir)
     {
         if (dir.x > 0 && part.x > node.x)
             return true;
         else if (dir.x < 0 && part.x < node.x)
+            return true;
+        else if (dir.x == 0 && dir.y > 0 && part.y > node.y)
+            return true;
+        else if (dir.x == 0 && dir.y < 0 && part.y < node.y)
             return true;
         else
             return false;
