@@ -43,11 +43,11 @@ public class VD_World00MoveTide : MonoBehaviour
 			
 			if(transform.position.y > initialPos.y )
 			{
-				down.y -= Time.deltaTime * spd * Mathf.Abs(initialPos.y + unitsUp - down.y) * 0.5f - 0.01f;
+				down.y -= Time.deltaTime * spd * Mathf.Abs(initialPos.y + unitsUp - down.y) * 0.5f + 0.01f;
 			}
 			else
 			{
-				down.y -= Time.deltaTime * spd * Mathf.Abs(initialPos.y - unitsUp - down.y) * 0.5f - 0.01f;
+				down.y -= Time.deltaTime * spd * Mathf.Abs(initialPos.y - unitsUp - down.y) * 0.5f + 0.01f;
 			}
 			
 			transform.position = down;
