@@ -67,7 +67,7 @@ public class VD_HudBackgroundTextureMinigame : VD_HudLoading
                 renderer.material.SetColor("_Color", currentAlpha);
             }
 			
-            if ((lShaking == true) && (currentAlpha.a == 0))
+            if (isHiding && !hidden && currentAlpha.a == 0)
             {
                 hidden = true;
                 renderer.enabled = false;
