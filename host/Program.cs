@@ -1,4 +1,4 @@
-// The start: does the engine player's part (DESIGN.md, "The start"). It builds what the engine's scenes and
+// The start: does the engine player's part. It builds what the engine's scenes and
 // prefabs give the code from the table Objects.tsv, starts the loader scene, runs frames as the engine does
 // and prints what the screen shows whenever it changes. Typed commands, one a line, stand in for the
 // touchscreen and the keys (see help). Tests start the game with the same Start and drive it with Run

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// The developer tools of the code (JOBS.md H1-H3), on while VD_GameWorldManager.debugging and isBeta keep their
+// The developer tools of the code, on while VD_GameWorldManager.debugging and isBeta keep their
 // defaults: the debug buttons in play (god mode, the debug panel on HudChangeLevel), the keyboard shortcuts of
 // VD_InputManager.ProcessKeyboardPC, the beta overlay and the OnGUI tools TestResolutions and VD_PauseOnlyGUI held
 // by a test-built level (tests/TestLevel.cs); then the branches they rest on.

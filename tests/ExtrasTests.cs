@@ -3,7 +3,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// Achievements and the art gallery (JOBS.md F1-F3), from the start with typed commands: unlocked at the end of a
+// Achievements and the art gallery, from the start with typed commands: unlocked at the end of a
 // test-built level (its change-level trigger, as a scene sets it), then seen in the main menu's screens.
 public class ExtrasTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Checkpoints, death, finishing a level, the creatures and hazards, and the void chase (JOBS.md D5-D8), in
+/// Checkpoints, death, finishing a level, the creatures and hazards, and the void chase, in
 /// levels built by TestLevel: the Born is moved with the slider, colours are painted with the palette and a
 /// touch, and each creature or hazard is made as a scene holds it (its logic, body, sprite and named children;
 /// the inspector values its code needs, such as the frames of the animations it counts).

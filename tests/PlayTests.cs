@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Story play (JOBS.md D1, D2, D10): level select from the start, moving and jumping in a test-built level
+// Story play: level select from the start, moving and jumping in a test-built level
 // (tests/TestLevel.cs) with the touch, tilt and keyboard controls, the pause menu; then the rules they rest on:
 // locked and demo levels, landing, walls, roofs, jump height, the camera going from screen to screen.
 public class PlayTests

@@ -5,7 +5,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// Profiles and saved progress (JOBS.md B1-B6), driven by typed commands from the start; then the rules the
+// Profiles and saved progress, driven by typed commands from the start; then the rules the
 // profile files rest on: encryption, the backup copy, the mandatory elements.
 public class ProfileTests
 {

@@ -2,7 +2,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// Settings (JOBS.md C1-C5) from the start with typed commands: the language, the volumes, the controls, the old
+// Settings from the start with typed commands: the language, the volumes, the controls, the old
 // and new soundtrack and the display options, from the main menu and the pause menu; each saved in the profile
 // and meta files when the game flushes them (read back by a second start with the same persistent-data folder).
 public class SettingsTests

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Demo build, buying the full version, ads, sharing and links, quitting (JOBS.md A2, G1–G5), from the start.
+/// Demo build, buying the full version, ads, sharing and links, quitting, from the start.
 /// A demo build is started as the host starts one: VD_DEMO_BUILD=1 sets isDemo on the game world manager
 /// prefab (its demoLevels, 101–103, are in host/Objects.tsv). The billing stand-in answers unpaid; only a
 /// test makes the store report a purchase, by raising the plug-in's event itself.
