@@ -72,6 +72,8 @@ public class ExtrasTests
 		Assert.Equal(GameState.ArtGallery, VD_MenuManager.Instance.GetGameState());
 		Assert.Equal("Locked picture", ShownText("Page0Image2"));
 		Program.Run("touch NextPageButton");
+		// The new page opens on its first unlocked image.
+		Assert.Same(VD_HudButtonArtGalleryLowResolution.Instance.GalleryPage1[2].LowResImage, MeshOf("ImageLow"));
 		Assert.Equal("Picture 3 of page 2", ShownText("Page1Image2"));
 		Assert.Equal("Locked picture", ShownText("Page1Image1"));
 		Assert.True(NewMarkerShown("Page1Image2"));

@@ -77,6 +77,8 @@ public class PlayTests
 
 		Assert.Equal("SelectLevel", Application.loadedLevelName);
 		Assert.Equal(GameState.SelectLevelMenuWorld02, State());
+		// Level select names no song of its own, so the menu's song plays on.
+		Assert.Equal("Menu", VD_AudioManager.Instance.GetSongName());
 		foreach (string reached in new string[] { "World02-Level01", "World02-Level02", "World02-Level03" }) Assert.True(IsTouchable(reached), reached);
 		foreach (string locked in new string[] { "World02-Level04", "World02-Level07", "World02-LevelVoid" }) Assert.False(IsTouchable(locked), locked);
 
@@ -289,6 +291,14 @@ public class PlayTests
 		Assert.Empty(Engine.Exceptions);
 		Assert.Equal(GameState.Playing, State());
 		Assert.False(VD_GameWorldManager.Instance.IsPaused());
+
+		// A touch with a finger id past the five kept, as a sixth finger gives, pauses too.
+		Input.SetTouches(new UnityEngine.Touch(7, TestLevel.ScreenPoint("HudPause", 0.5f, 0.5f), TouchPhase.Began));
+		Program.Step();
+		Program.Step();
+		Program.Settle();
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal(GameState.PauseMainMenu, State());
 	}
 
 	[Fact]

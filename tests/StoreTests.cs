@@ -279,6 +279,9 @@ public class StoreTests
 		// The failed ad is followed by the review prompt, 4 seconds later.
 		Program.Frames(150);
 		Assert.Contains("review asked", printed.ToString());
+		// However many levels were loaded, the ad's answer reaches the ads manager once.
+		Delegate handlers = (Delegate)typeof(AdMobAndroidManager).GetField("interstitialFailedToReceiveAdEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Assert.Single(handlers.GetInvocationList());
 		Assert.Empty(Engine.Exceptions);
 	}
 #endregion
