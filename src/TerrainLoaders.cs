@@ -300,12 +300,12 @@ public class TerrainInfo {
 			if (shortT > tallT) {
 				longestCathetus=shortT;
 				smallestCathetus=tallT;
-				angle = 90 - (57.29578f*Mathf.Atan(smallestCathetus/longestCathetus));
+				angle = 90 - (Mathf.Rad2Deg*Mathf.Atan(smallestCathetus/longestCathetus));
 			}
 			else {
 				smallestCathetus=shortT;
 				longestCathetus=tallT;
-				angle = (57.29578f*Mathf.Atan(smallestCathetus/longestCathetus));
+				angle = (Mathf.Rad2Deg*Mathf.Atan(smallestCathetus/longestCathetus));
 			}
 				
 			if (triangleHeight < 0) {
