@@ -106,11 +106,28 @@ public class PlayTests
 		float left = Body().GetPosition().x;
 		float peak = JumpPeak(10);
 		Program.Frames(30);
+		// A jump touched while falling, just before the landing, is made on landing.
+		JumpPeak(1);
+		float fall = Body().GetPosition().y;
+		for (int i = 0; i < 200 && !(Body().GetPosition().y < fall && Body().GetPosition().y < TestLevel.TopOfRow(7) + 25f); i++)
+		{
+			fall = Body().GetPosition().y;
+			Program.Step();
+		}
+		JumpPeak(1);
+		float again = Body().GetPosition().y;
+		for (int i = 0; i < 30; i++)
+		{
+			Program.Step();
+			again = Mathf.Max(again, Body().GetPosition().y);
+		}
 
 		Assert.Empty(Engine.Exceptions);
 		Assert.True(right > start + 20f, "right " + right);
 		Assert.True(left < right - 20f, "left " + left);
 		Assert.True(peak > TestLevel.TopOfRow(7) + 30f, "peak " + peak);
+		Assert.True(again > TestLevel.TopOfRow(7) + 30f, "again " + again);
+		Program.Frames(30);
 		Assert.True(TestLevel.IsStanding());
 	}
 

@@ -214,6 +214,14 @@ public class ProfileTests
 		Assert.Equal("Anna", VD_ProfileManager.Instance.GetProfileName(0));
 		Assert.False(VD_ProfileManager.Instance.IsProfileCorrupted(0));
 		Assert.True(VD_ProfileManager.Instance.EventHappened(GameEvent.StartedGame));
+
+		// A number that doesn't read as one damages the copy as well.
+		WriteProfileFile(folder, "00savegame.xml", System.Text.RegularExpressions.Regex.Replace(inner, "<level>[^<]*</level>", "<level>x</level>"));
+		HostGame.Start(folder);
+
+		Assert.Empty(Engine.Exceptions);
+		Assert.Equal("Anna", VD_ProfileManager.Instance.GetProfileName(0));
+		Assert.False(VD_ProfileManager.Instance.IsProfileCorrupted(0));
 	}
 
 	[Fact]
