@@ -106,7 +106,7 @@ public class VD_TextDisplay : VD_Logic {
     /// </summary>
     private bool hasVoiceBeenPlayedBeforeCheckpoint;
 
-    private Material fontMaterialInstance;
+    protected Material fontMaterialInstance;
 
     public override void Initialize()
     {

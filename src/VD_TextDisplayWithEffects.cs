@@ -47,7 +47,6 @@ public class VD_TextDisplayWithEffects : VD_TextDisplay {
     private Vector3 initialScale;
     private Vector3 initialPosition;
     private Vector2 meshDimensions;
-    private Material textMaterialInstance;
 
     public override void Initialize()
     {
@@ -66,13 +65,13 @@ public class VD_TextDisplayWithEffects : VD_TextDisplay {
 
     protected override void UpdateFontMaterial()
     {
-        if (textMaterialInstance != null)
+        if (fontMaterialInstance != null)
         {
-            Destroy(textMaterialInstance);
+            Destroy(fontMaterialInstance);
         }
         textMesh.renderer.material = textMaterial;
-        textMaterialInstance = textMesh.renderer.material;
-        textMaterialInstance.SetTexture("_MainTex", textManager.GetSelectedLanguageFontTexture());
+        fontMaterialInstance = textMesh.renderer.material;
+        fontMaterialInstance.SetTexture("_MainTex", textManager.GetSelectedLanguageFontTexture());
     }
 
     public override void Reset()
