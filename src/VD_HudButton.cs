@@ -51,11 +51,11 @@ public class VD_HudButton : VD_HudElementTextured
 	{
         base.Reset();
 
-		isTouched  = false;
-		isSelected = false;
-		
 		SetTouched(false);
 		SetSelected(false);
+		
+		isTouched  = false;
+		isSelected = false;
 	}
 
 	protected virtual void SetInitialMeshAndDimensions()

@@ -77,6 +77,12 @@ public class ExtrasTests
 		Assert.Equal("Picture 3 of page 2", ShownText("Page1Image2"));
 		Assert.Equal("Locked picture", ShownText("Page1Image1"));
 		Assert.True(NewMarkerShown("Page1Image2"));
+		// Back a page and on again: the previous-page button, pressed as it went away, comes back untouched.
+		VD_HudButton previous = (VD_HudButton)Shown("PreviousPageButton");
+		previous.touchedMesh = new Mesh();
+		Program.Run("touch PreviousPageButton");
+		Program.Run("touch NextPageButton");
+		Assert.Same(previous.normalMesh, MeshOf("PreviousPageButton"));
 		Program.Run("touch Page1Image2");
 		VD_HudButtonArtGalleryLowResolution images = VD_HudButtonArtGalleryLowResolution.Instance;
 		Assert.Contains(Shown("ImageHigh"), Program.ShownElements());
