@@ -1254,7 +1254,7 @@ public class VD_PhysicsManager : VD_Manager
 		}
 	}
 	
-	private void RemoveCollisionsWithThisObjectFromObject(VD_Physics physics, VD_Physics t)
+	private void RemoveCollisionsWithThisObjectFromObject(VD_Physics t, VD_Physics physics)
 	{
 		if(t.collisionInfo != null)
 		{
