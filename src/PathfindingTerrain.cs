@@ -48,8 +48,8 @@ public class PathfindingTerrain {
 	
 	float profilerTime;
 	/// <summary>
-	/// Counts InsertPositionToOpenList calls and is reset only when it passes the cap, so otherwise
-	/// it carries over into the next search.
+	/// Counts InsertPositionToOpenList calls of the current search; reset when a search restarts
+	/// and when it passes the cap.
 	/// </summary>
 	int actualIterations = 0;
 
@@ -357,6 +357,7 @@ public class PathfindingTerrain {
 		closedList.Clear();
 		closedFinishList.Clear();
 		profilerTime=0;
+		actualIterations=0;
 		
 		bool found=false;
 		
@@ -454,7 +455,7 @@ public class PathfindingTerrain {
 				return 1;
 			}
 			
-			// Resetting here lets the next search start counting from zero.
+			// Past maxIterations insertions the search gives up.
 			if (actualIterations>maxIterations)	{
 				actualIterations=0;
 				return 2;
