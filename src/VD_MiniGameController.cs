@@ -56,6 +56,7 @@ public class VD_MiniGameController : VD_Manager
 	protected VD_HudLoading mHudLoading;
 	protected VD_HudBackgroundTextureMinigame mHudFlash;
 	private bool mFinishMedalAnimations=false;
+	private bool mNewRecord;
 	
 	protected int mRoundCount;
 	
@@ -224,7 +225,8 @@ public class VD_MiniGameController : VD_Manager
 		FinishMenuStart();
 		
 		//Guardar en perfil puntuaciones
-		if(mPuntuation > mProfileManager.GetMinigamePoints(mMinigameName))
+		mNewRecord = mPuntuation > mProfileManager.GetMinigamePoints(mMinigameName);
+		if(mNewRecord)
 		{
 			mProfileManager.SetMinigamePoints(mMinigameName,mPuntuation);
 			if(mPuntuation >= mGoldMedalPoints)
@@ -530,13 +532,13 @@ public class VD_MiniGameController : VD_Manager
 		{
 			mBrushManager.ChangeMouseVisible(true);
 			mHudManager.RemoveHudElement("Puntuaciones");
-			if( (mPuntuation >= mGoldMedalPoints) ||
+			if( ((mPuntuation >= mGoldMedalPoints) ||
 				(mPuntuation >= mSilverMedalPoints) ||
-				(mPuntuation >= mBronzeMedalPoints) )
+				(mPuntuation >= mBronzeMedalPoints)) && mNewRecord )
 			{
 				mHudManager.AddHudElement("NewRecordLabel");
 			}
-			else if(mPuntuation > mProfileManager.GetMinigamePoints(mMinigameName))
+			else if(mNewRecord)
 			{
 				mHudManager.AddHudElement("NewRecordLabel");
 			}

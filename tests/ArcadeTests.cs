@@ -488,6 +488,13 @@ public class ArcadeTests
 		Assert.False(VD_HudManager.Instance.HasHudElement("NewRecordLabel"));
 		Assert.Equal(500, VD_ProfileManager.Instance.GetMinigamePoints("Crawlaggar"));
 		Assert.Equal("oro", VD_ProfileManager.Instance.GetMinigameTrophy("Crawlaggar"));
+
+		// A medal score under the record is no new record either.
+		Program.Run("touch ResetLevel");
+		StepUntil(delegate { return VD_HudManager.Instance.HasHudElement("Puntuaciones"); }, 400);
+		PlayCrawlaggarUntilTheEnd(delegate { return Score() < 10; });
+		Assert.Equal(10, Score());
+		Assert.False(VD_HudManager.Instance.HasHudElement("NewRecordLabel"));
 	}
 
 	[Fact]
