@@ -80,19 +80,19 @@ public class BackgroundMoving: VD_Logic {
     {
         if (transform.position.z > -10 && transform.position.z < -8.5f)
         {
-            // In the two front bands the layer moves opposite to the camera, and with
-            // yDisplacement its y is camera y times the factor minus initPos.y, not plus.
+            // In the two front bands the layer moves opposite to the camera, in y too with
+            // yDisplacement.
             if (!yDisplacement)
                 transform.position = new Vector3(-gameCamera.transform.position.x * 0.9f + initPos.x, initPos.y, initPos.z);
             else
-                transform.position = new Vector3(-gameCamera.transform.position.x * 0.9f + initPos.x, gameCamera.transform.position.y * 0.9f - initPos.y, initPos.z);
+                transform.position = new Vector3(-gameCamera.transform.position.x * 0.9f + initPos.x, -gameCamera.transform.position.y * 0.9f + initPos.y, initPos.z);
         }
         else if (transform.position.z > -8.5f && transform.position.z < -6.5f)
         {
             if (!yDisplacement)
                 transform.position = new Vector3(-gameCamera.transform.position.x * 0.5f + initPos.x, initPos.y, initPos.z);
             else
-                transform.position = new Vector3(-gameCamera.transform.position.x * 0.5f + initPos.x, gameCamera.transform.position.y * 0.5f - initPos.y, initPos.z);
+                transform.position = new Vector3(-gameCamera.transform.position.x * 0.5f + initPos.x, -gameCamera.transform.position.y * 0.5f + initPos.y, initPos.z);
         }
         else if (transform.position.z > -0.5f && transform.position.z < 0.5f)
         {

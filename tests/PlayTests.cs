@@ -453,6 +453,13 @@ public class PlayTests
 	{
 		TestLevel level = FloorLevel();
 		level.respawn = new Vector3(200f, -100f, 0f);
+		BackgroundMoving front = null;
+		level.addObjects = delegate(TestLevel l)
+		{
+			front = l.Add("FrontLayer", typeof(BackgroundMoving)).GetComponent<BackgroundMoving>();
+			front.transform.position = new Vector3(0f, 30f, -9f);
+			front.yDisplacement = true;
+		};
 		level.Start();
 		Assert.Equal(0, VD_ScreenManager.Instance.GetCurrentScreenNumber());
 		Assert.Equal(0f, VD_GameCamera.Instance.transform.position.x);
@@ -462,6 +469,8 @@ public class PlayTests
 		Assert.True(Body().GetPosition().x > TestLevel.ScreenWidth * 0.5f);
 		Assert.Equal(1, VD_ScreenManager.Instance.GetCurrentScreenNumber());
 		Assert.Equal(TestLevel.ScreenWidth, VD_GameCamera.Instance.transform.position.x, 1);
+		// A front layer moves against the camera, from its own place.
+		Assert.Equal(30f - 0.9f * VD_GameCamera.Instance.transform.position.y, front.transform.position.y, 1);
 
 		TestLevel.Hold("HudSlider", 0.2f, 40);
 		Program.Frames(30);
