@@ -143,7 +143,7 @@ public class VD_CutSceneScreen : VD_Logic
 		else if(hidden && currentAlpha == 0f)
 			renderer.enabled = false;
 		
-		isAnimationDone = false;
+		isAnimationDone = hidden;
 		isHiding = true;
 		isHidingCompletely = false;
 	}
@@ -158,7 +158,7 @@ public class VD_CutSceneScreen : VD_Logic
 		else if(hidden && currentAlpha == 0f)
 			renderer.enabled = false;
 		
-		isAnimationDone = false;
+		isAnimationDone = hidden && currentAlpha == 0f;
 		isHiding = false;
 		isHidingCompletely = true;
 	}
@@ -204,9 +204,9 @@ public class VD_CutSceneScreen : VD_Logic
 	{
 		base.UpdateLogic();
 		
-		// No branch runs while hidden is true. At the default hideSpeed of 1.5, a fade from alpha
-		// 1 to 0 takes about 0.67 seconds, after which ForceHide sets hidden and stops further
-		// updates.
+		// Only the complete hide runs while hidden is true, taking a plane hidden at a nonzero alpha
+		// to 0. At the default hideSpeed of 1.5, a fade from alpha 1 to 0 takes about 0.67 seconds,
+		// after which ForceHide sets hidden and stops further updates.
 		if(isHiding && !hidden && currentAlpha != alphaWhenHidden)
 		{
 			currentAlpha -= hideSpeed * Time.deltaTime;
@@ -223,7 +223,7 @@ public class VD_CutSceneScreen : VD_Logic
 				ForceShow();
 			SetCurrentAlpha(currentAlpha);
 		}
-		else if(isHidingCompletely && !hidden && currentAlpha != 0f)
+		else if(isHidingCompletely && currentAlpha != 0f)
 		{
 			currentAlpha -= hideSpeed * Time.deltaTime;
 			if(currentAlpha < 0f)

@@ -82,7 +82,7 @@ public class VD_CutSceneScreenWithSprite : VD_CutSceneScreen
 		else if(hidden && currentAlpha == 0f)
 			sprite.Disable();
 		
-		isAnimationDone = false;
+		isAnimationDone = hidden;
 		isHiding = true;
 		isHidingCompletely = false;
 	}
@@ -97,7 +97,7 @@ public class VD_CutSceneScreenWithSprite : VD_CutSceneScreen
 		else if(hidden && currentAlpha == 0f)
 			sprite.Disable();
 		
-		isAnimationDone = false;
+		isAnimationDone = hidden && currentAlpha == 0f;
 		isHiding = false;
 		isHidingCompletely = true;
 	}
