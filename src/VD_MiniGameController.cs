@@ -532,13 +532,7 @@ public class VD_MiniGameController : VD_Manager
 		{
 			mBrushManager.ChangeMouseVisible(true);
 			mHudManager.RemoveHudElement("Puntuaciones");
-			if( ((mPuntuation >= mGoldMedalPoints) ||
-				(mPuntuation >= mSilverMedalPoints) ||
-				(mPuntuation >= mBronzeMedalPoints)) && mNewRecord )
-			{
-				mHudManager.AddHudElement("NewRecordLabel");
-			}
-			else if(mNewRecord)
+			if(mNewRecord)
 			{
 				mHudManager.AddHudElement("NewRecordLabel");
 			}
